@@ -1,0 +1,8 @@
+public enum DebugTag
+{
+    MAIN,
+    MOVEMENT,
+    ACTIONABLE,
+    LOADING,
+    EDITOR
+}

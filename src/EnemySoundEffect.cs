@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class EnemySoundEffect : SoundEffect
+{
+	public void SeePlayer()
+	{
+		PlaySound("Enemy_SeePlayer");
+	}
+}
