@@ -10,6 +10,8 @@ namespace UnityEngine.Events
     [Serializable]
     public class UnityEvent
     {
+        // Listeners added by code are not serialized, so a copy made by Instantiate starts without them.
+        [NonSerialized]
         readonly List<UnityAction> listeners = new List<UnityAction>();
 
         public void AddListener(UnityAction call) { listeners.Add(call); }
