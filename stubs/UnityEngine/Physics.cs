@@ -108,11 +108,18 @@ namespace UnityEngine
         }
     }
 
+    /// <summary>Keeps its distance settings only; no joint is simulated.</summary>
+    public class SpringJoint : Component
+    {
+        public float minDistance { get; set; }
+        public float maxDistance { get; set; }
+    }
+
     public static class Physics
     {
         public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
         static readonly HashSet<(Collider, Collider)> contacts = new HashSet<(Collider, Collider)>();
-        static Collider mouseTarget;
+        static Component mouseTarget;
 
         static IEnumerable<Collider> Colliders()
         {
@@ -191,12 +198,30 @@ namespace UnityEngine
             contacts.UnionWith(now);
         }
 
-        /// <summary>OnMouseDown, OnMouseDrag, OnMouseUp and OnMouseUpAsButton on the collider under the pointer.</summary>
+        /// <summary>OnMouseDown, OnMouseDrag, OnMouseUp and OnMouseUpAsButton on the collider under the pointer: the
+        /// nearest along the ray of the 3D colliders and the enabled BoxCollider2Ds of active objects.</summary>
         internal static void MouseEvents(bool down, bool pressed, bool up, Vector2 position)
         {
             Camera camera = Camera.main;
-            Collider under = null;
-            if (camera != null && Raycast(camera.ScreenPointToRay(position), out RaycastHit hit)) under = hit.collider;
+            Component under = null;
+            if (camera != null)
+            {
+                Ray ray = camera.ScreenPointToRay(position);
+                float best = float.PositiveInfinity;
+                if (Raycast(ray, out RaycastHit hit))
+                {
+                    under = hit.collider;
+                    best = hit.distance;
+                }
+                foreach (BoxCollider2D box in Host.LiveObjects().Where(go => go.activeInHierarchy).SelectMany(go => go.components.OfType<BoxCollider2D>()))
+                {
+                    if (box.enabled && box.Intersect(ray, out float distance) && distance < best)
+                    {
+                        best = distance;
+                        under = box;
+                    }
+                }
+            }
             if (down)
             {
                 mouseTarget = under;
