@@ -1,0 +1,35 @@
+// Stand-in for outside code: the Vuforia AR plug-in. There is no device camera here, so nothing is tracked
+// and virtual buttons never fire by themselves; VuforiaBehaviour keeps its enabled flag.
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Vuforia
+{
+    /// <summary>The AR camera's behaviour; Instance is the last one woken in the scene.</summary>
+    public class VuforiaBehaviour : MonoBehaviour
+    {
+        public static VuforiaBehaviour Instance { get; private set; }
+
+        void Awake()
+        {
+            Instance = this;
+        }
+    }
+
+    public interface IVirtualButtonEventHandler
+    {
+        void OnButtonPressed(VirtualButtonBehaviour vb);
+        void OnButtonReleased(VirtualButtonBehaviour vb);
+    }
+
+    /// <summary>A virtual button on an image target: keeps its handlers; with no camera it is never pressed.</summary>
+    public class VirtualButtonBehaviour : MonoBehaviour
+    {
+        readonly List<IVirtualButtonEventHandler> handlers = new List<IVirtualButtonEventHandler>();
+
+        public void RegisterEventHandler(IVirtualButtonEventHandler eventHandler)
+        {
+            if (!handlers.Contains(eventHandler)) handlers.Add(eventHandler);
+        }
+    }
+}
