@@ -1,0 +1,11 @@
+// Stand-in for outside code: UnityEngine.Rendering.ShadowCastingMode of the Unity engine.
+namespace UnityEngine.Rendering
+{
+    public enum ShadowCastingMode
+    {
+        Off,
+        On,
+        TwoSided,
+        ShadowsOnly
+    }
+}
