@@ -11,8 +11,8 @@ namespace UnityEngine
         public static bool isDebugBuild => true;
 
         public static void Log(object message) { Write(message, LogType.Log); }
-        public static void LogWarning(object message) { Write(message, LogType.Warning); }
-        public static void LogError(object message) { Write(message, LogType.Error); }
+        public static void LogWarning(object message, Object context = null) { Write(message, LogType.Warning); }
+        public static void LogError(object message, Object context = null) { Write(message, LogType.Error); }
 
         public static void LogException(Exception exception)
         {

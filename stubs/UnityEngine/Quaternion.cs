@@ -50,6 +50,7 @@ namespace UnityEngine
                 }
                 return new Vector3(Wrap(ex), Wrap(ey), Wrap(ez));
             }
+            set { this = Euler(value); }
         }
 
         static float Wrap(float angle)
