@@ -30,7 +30,7 @@ public class LevelSelectionManager : MonoBehaviour {
 	public float InputStack { get; set; }
 
 	public DialogueBehavior Tuto;
-	public DialogueController ManagerDialogue;
+	public DialogueManager ManagerDialogue;
 
 	private Image _fadeOutImageStart;
 	private Image _fadeOutImageUnloading;
