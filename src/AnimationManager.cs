@@ -57,7 +57,7 @@ public abstract class AnimationManager : MonoBehaviour
         LookAtPos = pos - transform.localPosition;
     }
 
-    public void PlayStartRun(bool singleStep)
+    public void PlayStartRun(bool singleStep = false)
     {
         if (_agent.ActionState == Agent.AgentActionState.Moving
             && singleStep == false)

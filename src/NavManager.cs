@@ -174,7 +174,7 @@ public class NavManager : MonoBehaviour
 		while (LevelManager.LevelDictionary.ContainsKey(prevPos + direction))
 		{
 			prevPos = LevelManager.LevelDictionary[prevPos + direction].Position;
-			if (LevelManager.LevelDictionary[prevPos].PointType != GridPoint.PointTypeName.normal &&
+			if (LevelManager.LevelDictionary[prevPos].PointType != GridPoint.PointTypeName.walkable &&
 			    LevelManager.LevelDictionary[prevPos].PointType != GridPoint.PointTypeName.stairs &&
 			    LevelManager.LevelDictionary[prevPos].PointType != GridPoint.PointTypeName.trigger)
 			{
@@ -207,7 +207,7 @@ public class NavManager : MonoBehaviour
 
         foreach (GridPoint gridPoint in LevelManager.LevelDictionary[position].NeighbourList)
         {
-            if (gridPoint.PointType == GridPoint.PointTypeName.normal || gridPoint.PointType == GridPoint.PointTypeName.stairs)
+            if (gridPoint.PointType == GridPoint.PointTypeName.walkable || gridPoint.PointType == GridPoint.PointTypeName.stairs)
             {
                 if (wordlPos)
                 {

@@ -1,5 +1,3 @@
-using Assets.Scripts.Utils;
-using Assets.Scripts.Utils.Grid;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;

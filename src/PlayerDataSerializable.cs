@@ -75,7 +75,8 @@ public class PlayerDataSerializable
         Male,
         Female,
         AttackHelicopter,
-        FoxKin
+        FoxKin,
+        None
 
     }
 

@@ -1,4 +1,3 @@
-using Doozy.Engine.SceneManagement;
 using UnityEngine;
 
 [RequireComponent(typeof(ActionableBehavior))]

@@ -157,7 +157,7 @@ public class TargetPosition : MonoBehaviour
         SetTarget(new Vector2(0, target), TargetReachedAction.Nothing);
     }
 
-    public void SetTarget(Vector2 target, TargetReachedAction targetReachedAction, float origin = 0)
+    public void SetTarget(Vector2 target, TargetReachedAction targetReachedAction = TargetReachedAction.Nothing, float origin = 0)
     {
 
         _RT = GetComponent<RectTransform>();
