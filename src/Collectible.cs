@@ -46,6 +46,7 @@ public class Collectible : MonoBehaviour
     public void Start()
     {
         _material = GetComponent<Renderer>().material;
+        StartCoroutine(WaitForDataHolder());
         StartCoroutine(EmissiveAnimation());
     }
 

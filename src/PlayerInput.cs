@@ -293,6 +293,7 @@ public class PlayerInput : MonoBehaviour
                 _playableDirector.enabled = false;
                 _playableDirector.GetComponent<ParentConstraint>().enabled = true;
                 SetCameraMode(CameraMode.Game);
+                GameController.INSTANCE.CinematiqueFinished = true;
                 return;
             }
             _playableDirector.playableAsset = asset;
@@ -302,6 +303,7 @@ public class PlayerInput : MonoBehaviour
             print("Camera has no playable director");
             _mainCameraTransform.GetComponent<ParentConstraint>().enabled = true;
             SetCameraMode(CameraMode.Game);
+            GameController.INSTANCE.CinematiqueFinished = true;
 
         }
     }
