@@ -63,17 +63,28 @@ namespace UnityEngine
 
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
-        /// <summary>Adds the required components first, fills the serialized defaults, then wakes the component.</summary>
+        static readonly List<Type> requiring = new List<Type>();
+
+        /// <summary>Adds the required components first (two components that require each other are each added
+        /// once), fills the serialized defaults, then wakes the component.</summary>
         public Component AddComponent(Type type)
         {
-            foreach (RequireComponent require in type.GetCustomAttributes(typeof(RequireComponent), true))
+            requiring.Add(type);
+            try
             {
-                foreach (Type required in new[] { require.m_Type0, require.m_Type1, require.m_Type2 })
+                foreach (RequireComponent require in type.GetCustomAttributes(typeof(RequireComponent), true))
                 {
-                    if (required != null && GetComponent(required) == null) AddComponent(required);
+                    foreach (Type required in new[] { require.m_Type0, require.m_Type1, require.m_Type2 })
+                    {
+                        if (required != null && GetComponent(required) == null && !requiring.Contains(required)) AddComponent(required);
+                    }
                 }
             }
-            Component component = (Component)Activator.CreateInstance(type, true);
+            finally
+            {
+                requiring.Remove(type);
+            }
+            Component component = Host.NewComponent(type);
             Host.FillSerializedDefaults(component);
             Attach(component);
             Host.Awaken(component);

@@ -1,6 +1,7 @@
 // Stand-in for outside code: UnityEngine.Object of the Unity engine, the base of every engine object.
 // It keeps the engine's null rule: a destroyed object compares equal to null and is false in `if (obj)`.
 using System;
+using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 
 namespace UnityEngine
@@ -83,6 +84,22 @@ namespace UnityEngine
                 }
             }
             return null;
+        }
+
+        /// <summary>Every active loaded object of type T.</summary>
+        public static T[] FindObjectsOfType<T>() where T : Object
+        {
+            List<T> found = new List<T>();
+            foreach (GameObject go in Host.LiveObjects())
+            {
+                if (!go.activeInHierarchy) continue;
+                if (go is T g) found.Add(g);
+                foreach (Component c in go.components)
+                {
+                    if (c is T t && !c.destroyed) found.Add(t);
+                }
+            }
+            return found.ToArray();
         }
     }
 }
