@@ -17,7 +17,7 @@ using UnityEngine.Playables;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
-public class LevelScene
+public partial class LevelScene
 {
     /// <summary>Layer of the tiles, which the player's taps hit (13 drone and 15 actionables are the others).</summary>
     public const int TileLayer = 8;
