@@ -68,6 +68,8 @@ public class InfoMenuManager : MonoBehaviour {
 	{
 		if (index >= 0 && index < _maxInfo)
 		{
+			_currentInfo = index;
+			_eventInfos[index].gameObject.SetActive(true);
 			Informations.SetTarget(index * (-1920));
 		}
 	}

@@ -246,9 +246,9 @@ public class Scoreboard : MonoBehaviour
         LoginMenu.SetTargetY(1000);
 
         ////freeze button
+        BackToMainMenuButton.SetActive(true);
         BackToMainMenuButton.GetComponentInChildren<Button>().interactable = false;
 
-        BackToMainMenuButton.SetActive(true);
         BackToScoreboardButton.SetActive(false);
 
         yield return new WaitForSeconds(0.15f);
@@ -276,6 +276,8 @@ public class Scoreboard : MonoBehaviour
 
     private void SetScorebordText(string playerName, int score, bool isPlayer)
     {
+        SetUpDico();
+
         ScoreInfo PlayerInfo = Instantiate(ScoreInfoPrefab, ScrollContent);
 
         PlayerInfo.Init(playerName, score, isPlayer);

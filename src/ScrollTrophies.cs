@@ -223,7 +223,7 @@ public class ScrollTrophies : MonoBehaviour
     {
         if (index < _trophyNumber)
         {
-            StartCoroutine (RotateTo (new Vector3 (0, _snapAngle, 0)));
+            StartCoroutine (RotateTo (new Vector3 (0, _snapAngle * (_trophyNumber - index), 0)));
         }
         else if (index > _trophyNumber)
         {
@@ -231,9 +231,21 @@ public class ScrollTrophies : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// Eases the ring to the target as a release does; once it is within a degree, the release's
+    /// snap focuses the trophy there and shows its text. A new press cancels the turn.
+    /// </summary>
     private IEnumerator RotateTo (Vector3 targetRotation)
     {
-        yield return null;
+        _targetRotation = targetRotation;
+        _canDrag = false;
+
+        yield return new WaitUntil (() => _canDrag || Mathf.Abs (transform.GetChild (0).localEulerAngles.y - _targetRotation.y) < 1);
+
+        if (!_canDrag)
+        {
+            OnMouseUp ();
+        }
     }
 
     /// <summary>

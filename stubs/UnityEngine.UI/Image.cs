@@ -3,7 +3,15 @@ namespace UnityEngine.UI
 {
     public class Image : Graphic
     {
+        float m_FillAmount = 1f;
+
         public Sprite sprite { get; set; }
-        public float fillAmount { get; set; } = 1f;
+
+        /// <summary>Kept within 0 to 1, as the engine clamps it.</summary>
+        public float fillAmount
+        {
+            get { return m_FillAmount; }
+            set { m_FillAmount = Mathf.Clamp01(value); }
+        }
     }
 }
