@@ -108,6 +108,14 @@ namespace UnityEngine
 
         public void SetInteger(string name, int value) { Live().ints[name] = value; }
 
+        /// <summary>Back to the controller's first state with the parameters at their defaults; the state that
+        /// ran is left without exiting.</summary>
+        public void Rebind()
+        {
+            Live();
+            run = new Run { animator = this };
+        }
+
         /// <summary>Starts a state unless one started this frame; only a running animator moves between states.</summary>
         void StartState(Run r)
         {

@@ -1,10 +1,11 @@
 // Stand-in for outside code: UnityEngine.ParticleSystem of the Unity engine. No particles exist: the system
-// keeps whether it plays and whether its emission module is on.
+// keeps whether it plays and whether its emission module is on. A system plays from the start, as the
+// engine's do by default (play on awake).
 namespace UnityEngine
 {
     public class ParticleSystem : Component
     {
-        bool playing;
+        bool playing = true;
         bool emissionEnabled = true;
 
         /// <summary>A view of the system's emission settings: changing it changes the system.</summary>
