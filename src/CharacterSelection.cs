@@ -97,7 +97,7 @@ public class CharacterSelection : MonoBehaviour
         PlayerBackground.CrossFadeAlpha(0f, 0f, false);
         CharacterTitle.CrossFadeAlpha(0f, 0f, false);
 
-        if (DataManager.INSTANCE.GetPlayerSex() == PlayerDataSerializable.PlayerSex.None)
+        if (DataManager.INSTANCE.GetPlayerSex() == PlayerDataSerializable.PlayerSex.Male || DataManager.INSTANCE.GetPlayerSex() == PlayerDataSerializable.PlayerSex.None)
         {
             StartMenuFemaleCharacter.SetActive(true);
             StartMenuMaleCharacter.SetActive(true);
@@ -624,8 +624,8 @@ public class CharacterSelection : MonoBehaviour
         LoginMenu.SendCallBack = true;
         LoginMenu.SetTargetY(1000f);
 
-        BackToMainMenuButton.GetComponentInChildren<Button>().interactable = false;
         BackToMainMenuButton.SetActive(true);
+        BackToMainMenuButton.GetComponentInChildren<Button>().interactable = false;
         BackToCharMenuButton.SetActive(false);
 
         yield return new WaitForSeconds(0.15f);

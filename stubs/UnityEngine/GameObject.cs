@@ -109,7 +109,12 @@ namespace UnityEngine
             return default(T);
         }
 
-        public T GetComponentInChildren<T>() { return GetComponentsInChildren<T>(false).FirstOrDefault(); }
+        /// <summary>As in the engine, the object itself is searched even when inactive; its children only when active.</summary>
+        public T GetComponentInChildren<T>()
+        {
+            T own = GetComponent<T>();
+            return own != null ? own : GetComponentsInChildren<T>(false).FirstOrDefault();
+        }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
