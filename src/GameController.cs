@@ -6,11 +6,19 @@
  * LevelManager has loaded the level file the intro camera runs (PlayerInput.StartCinematic), and
  * when the intro is over the player stands idle and play starts. EndLevel stops play and opens the
  * victory screen, whose two buttons lead back to the main menu or on to the next level.
+ * A level opens in the saved AR mode, which SwitchAR toggles and saves; a camera-focus zone that the
+ * player enters takes the camera for CameraFocusTime seconds.
+ * The level's help steps (a HelpSteps asset) are marked done as the player acts: the drone is
+ * told whether each action was the step expected next, and when it idles it shows the way to the
+ * next step it may help with. A level without a drone gets one from the drone prefab.
  */
 using System;
 using System.Collections;
+using System.Linq;
 using UnityEngine;
+using UnityEngine.Animations;
 using UnityEngine.SceneManagement;
+using Vuforia;
 
 public class GameController : MonoBehaviour
 {
@@ -31,6 +39,8 @@ public class GameController : MonoBehaviour
     public Transform MainCameraTransform;
     public Camera CameraAR;
     public SpringJoint SpringJointCamera;
+    /// <summary>Seconds the camera stays on a camera-focus zone before it comes back to the player.</summary>
+    public float CameraFocusTime = 2f;
     // The scene's camera target and follower, handed to the player's input (which cannot hold them
     // in the inspector)
     public Transform CameraTarget;
@@ -46,6 +56,11 @@ public class GameController : MonoBehaviour
     public GameObject Player { get; set; }
     public GameObject Drone { get; set; }
 
+    // The drone that InstanciateDrone brings into a level that has none, and the level's help steps
+    // (none in a level without help)
+    public GameObject DronePrefab;
+    public HelpSteps HelpSteps;
+
     /// <summary>
     /// The tile the player is put back on by the checkpoint canvas: its starting tile until it
     /// reaches a checkpoint.
@@ -53,6 +68,7 @@ public class GameController : MonoBehaviour
     public Vector3 Checkpoint { get; private set; }
 
     private PlayerInput _playerInput;
+    private Coroutine _cameraFocusCoroutine;
 
     void Awake()
     {
@@ -74,10 +90,16 @@ public class GameController : MonoBehaviour
     {
         Player = GameObject.FindGameObjectsWithTag("Player")[0];
         Checkpoint = Helper.RoundToHalf(Player.transform.localPosition);
+        DroneAgent drone = FindObjectOfType<DroneAgent>();
+        if (drone != null)
+        {
+            Drone = drone.gameObject;
+        }
 
         _playerInput = Player.GetComponent<PlayerInput>();
         _playerInput.CameraTarget = CameraTarget;
         _playerInput.CameraFollower = CameraFollower;
+        ARMode = DataManager.INSTANCE.GetARMode();
 
         StartCoroutine(StartLevel());
     }
@@ -93,6 +115,12 @@ public class GameController : MonoBehaviour
         yield return new WaitUntil(() => LevelLoaded);
         print("[Level] " + CurrentLevel + " loaded");
         _playerInput.StartCinematic();
+        // a level opened in AR mode (the saved choice) skips the intro camera for the AR camera
+        if (ARMode)
+        {
+            _playerInput.SkipCinematic();
+            _playerInput.SwitchAR();
+        }
 
         yield return new WaitUntil(() => CinematiqueFinished);
         Player.GetComponent<PlayerAgent>().ActionState = Agent.AgentActionState.Idle;
@@ -107,12 +135,30 @@ public class GameController : MonoBehaviour
         VictoryScreen.INSTANCE.CallVictory();
     }
 
+    // the AR button: switches between the AR camera (Vuforia) and the main camera, keeps the choice in
+    // the save and tells the level's objects that the level moved
     public void SwitchAR()
     {
+        _playerInput.SwitchAR();
+        ARMode = VuforiaBehaviour.Instance.enabled;
+        DataManager.INSTANCE.SetARMode(ARMode);
+        print("[Level] AR mode : " + ARMode);
+        if (OnLevelMove != null) OnLevelMove();
     }
 
+    // a drone for a level that has none: it appears beside the player and comes down
     public void InstanciateDrone()
     {
+        Drone = Instantiate(DronePrefab, Player.transform.parent);
+        Drone.transform.localPosition = NavManager.INSTANCE.GetWalkableNeighbour(Helper.RoundToHalf(Player.transform.localPosition));
+        StartCoroutine(SendDroneDown(Drone.GetComponent<DroneAgent>()));
+    }
+
+    // the drone keeps the speed it has when its Start runs, so it is sent down after that
+    IEnumerator SendDroneDown(DroneAgent drone)
+    {
+        yield return null;
+        drone.GoDown(Player.transform.localPosition);
     }
 
     public void SaveCheckpoint(Vector3 position)
@@ -121,22 +167,82 @@ public class GameController : MonoBehaviour
         print("[Level] Checkpoint saved : " + position);
     }
 
+    // the player entered a camera-focus zone (position and angles in the zone's parent): the first focus
+    // locator takes the zone's place and the camera follows it, then comes back to the player
     public void SetCameraFocus(Vector3 position, Vector3 eulerAngles, Transform focus)
     {
+        Transform locator = _playerInput.CameraFocusLocators[0];
+        Transform parent = focus.parent;
+        locator.position = parent != null ? parent.TransformPoint(position) : position;
+        locator.rotation = (parent != null ? parent.rotation : Quaternion.identity) * Quaternion.Euler(eulerAngles);
+        if (_cameraFocusCoroutine != null)
+        {
+            StopCoroutine(_cameraFocusCoroutine);
+        }
+        _cameraFocusCoroutine = StartCoroutine(CameraFocus(locator));
     }
 
+    IEnumerator CameraFocus(Transform locator)
+    {
+        ParentConstraint constraint = MainCameraTransform.GetComponent<ParentConstraint>();
+        constraint.SetSource(1, new ConstraintSource { sourceTransform = locator, weight = 1f });
+        _playerInput.FocusOnLocator(0);
+
+        yield return new WaitForSeconds(CameraFocusTime);
+        constraint.SetSource(1, new ConstraintSource { sourceTransform = CameraFollower, weight = 1f });
+        _playerInput.SetCameraMode(PlayerInput.CameraMode.Game);
+        _playerInput.FocusOnLocator(-1);
+        _cameraFocusCoroutine = null;
+    }
+
+    #region Help steps
+
+    // the player did (state true) or undid the action of that ID: the drone hears whether it was the
+    // step expected next; a step already in that state is not told again
     public void RefreshHelpSteps(ActionableBehavior.ID id, bool state)
     {
+        if (HelpSteps == null) return;
+
+        HelpStep expected = NextHelpStep(false);
+        HelpStep step = HelpSteps.Steps.FirstOrDefault(s => s.Id == id);
+        if (step != null)
+        {
+            if (step.Complete == state) return;
+            step.Complete = state;
+        }
+        print("[Help] " + id + " done : " + state);
+        if (OnPlayerDoAction != null) OnPlayerDoAction(step != null && step == expected);
     }
 
+    // true when the step of that ID is done: its trigger has nothing left to do
     public bool CheckHelp(ActionableBehavior.ID id)
     {
-        return false;
+        if (HelpSteps == null) return false;
+
+        HelpStep step = HelpSteps.Steps.FirstOrDefault(s => s.Id == id);
+        return step != null && step.Complete;
     }
 
+    // the drone idles: it shows the way to the next step it may help with
     public void CheckPlayerProgress()
     {
+        if (HelpSteps == null) return;
+
+        HelpStep next = NextHelpStep(true);
+        if (next != null && OnShowSolution != null)
+        {
+            print("[Help] Showing step " + next.Step + " at " + next.Position);
+            OnShowSolution(next.Position);
+        }
     }
+
+    // the first step in order not yet complete (with help to send, when asked)
+    private HelpStep NextHelpStep(bool withHelp)
+    {
+        return HelpSteps.Steps.OrderBy(s => s.Step).FirstOrDefault(s => !s.Complete && (s.SendHelp || !withHelp));
+    }
+
+    #endregion
 
     #region Victory buttons
 
