@@ -451,14 +451,14 @@ public class ActionableBehavior : MonoBehaviour
     public void SelfActivation(bool enable)
     {
         // Ends the level only on deactivation, and only when the mask equals ID_EndLevel exactly;
-        // a mask that combines it with other bits does nothing.
+        // any other tutorial sequence that ends gives play back once the intro is over.
         if(GameController.INSTANCE != null && !enable && IdMask == ID.ID_EndLevel)
         {
             GameController.INSTANCE.EndLevel();
         }
-        else
+        else if (GameController.INSTANCE != null && GameController.INSTANCE.CinematiqueFinished)
         {
-            
+            GameController.INSTANCE.Playing = true;
         }
     }
 

@@ -346,6 +346,10 @@ public class PlayerInput : MonoBehaviour
             {
                 _tutoCoroutine = StartCoroutine(TutoFirstTime());
             }
+            else
+            {
+                GameController.INSTANCE.CinematiqueFinished = true;
+            }
         }
     }
 
