@@ -1,7 +1,12 @@
 // Stand-in for outside code: UnityEngine.Resources, TextAsset and ScriptableObject of the Unity engine.
-// Resources are the files of the Resources folder beside the program.
+// Resources are the files of the Resources folder beside the program. There is no timeline data: a timeline
+// (asked for as a PlayableAsset, e.g. Resources/Animation/<scene>.playable) is a text file holding its
+// duration in seconds, and is loaded as a TimelineAsset of that duration.
 using System;
+using System.Globalization;
 using System.IO;
+using UnityEngine.Playables;
+using UnityEngine.Timeline;
 
 namespace UnityEngine
 {
@@ -36,7 +41,12 @@ namespace UnityEngine
 
         public static T Load<T>(string path) where T : Object
         {
-            return Load(path) as T;
+            Object asset = Load(path);
+            if (asset is TextAsset file && typeof(T).IsAssignableFrom(typeof(TimelineAsset)) && typeof(PlayableAsset).IsAssignableFrom(typeof(T)))
+            {
+                return new TimelineAsset { name = file.name, duration = double.Parse(file.text.Trim(), CultureInfo.InvariantCulture) } as T;
+            }
+            return asset as T;
         }
     }
 }
