@@ -163,6 +163,7 @@ public partial class LevelScene
         BuildMenu();
         BuildVictoryScreen();
         PlaceLevelObjects(levelName);
+        PlacePresentation(levelName);
 
         foreach (GameObject root in _roots)
         {
