@@ -74,10 +74,8 @@ namespace UnityEngine
             {
                 foreach (RequireComponent require in type.GetCustomAttributes(typeof(RequireComponent), true))
                 {
-                    foreach (Type required in new[] { require.m_Type0, require.m_Type1, require.m_Type2 })
-                    {
-                        if (required != null && GetComponent(required) == null && !requiring.Contains(required)) AddComponent(required);
-                    }
+                    Type required = require.m_Type0;
+                    if (GetComponent(required) == null && !requiring.Contains(required)) AddComponent(required);
                 }
             }
             finally

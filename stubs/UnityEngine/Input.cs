@@ -11,9 +11,7 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
     }
 
@@ -66,7 +64,7 @@ namespace UnityEngine
             if (_pressed || _up)
             {
                 TouchPhase phase = _down ? TouchPhase.Began : _up ? TouchPhase.Ended : _delta == Vector2.zero ? TouchPhase.Stationary : TouchPhase.Moved;
-                _touches = new[] { new Touch { fingerId = 0, position = _position, deltaPosition = _delta, phase = phase } };
+                _touches = new[] { new Touch { position = _position, phase = phase } };
             }
             else
             {

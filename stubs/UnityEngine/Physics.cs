@@ -99,12 +99,11 @@ namespace UnityEngine
         public Vector3 velocity { get; set; }
         public bool useGravity { get; set; } = true;
         public bool isKinematic { get; set; }
-        public float mass { get; set; } = 1f;
 
-        /// <summary>A force applied over one physics step of 0.02 s, as the engine's default ForceMode.Force.</summary>
+        /// <summary>A force applied over one physics step of 0.02 s to a mass of 1, as the engine's default ForceMode.Force.</summary>
         public void AddForce(Vector3 force)
         {
-            if (!isKinematic) velocity += force / mass * 0.02f;
+            if (!isKinematic) velocity += force * 0.02f;
         }
     }
 
