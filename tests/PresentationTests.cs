@@ -15,6 +15,18 @@ using Xunit;
 
 public class PresentationTests : EngineTest
 {
+    // a finger drawn across the middle of the screen
+    static void Swipe(Vector2 by)
+    {
+        Vector2 from = new Vector2(540f, 960f);
+        Host.PointerDown(from);
+        Host.Frame();
+        Host.PointerDown(from + by);
+        Host.Frames(2);
+        Host.PointerUp();
+        Host.Frame();
+    }
+
     static Vector3 Tile(float x, float z) { return new Vector3(x, 0f, z); }
 
     static LevelScene Play(string level, Action<LevelScene> setUp = null)
@@ -88,13 +100,7 @@ public class PresentationTests : EngineTest
         Assert.False(scene.Game.Playing);
 
         // a swipe to the right: the camera turns the other way round
-        Vector2 from = new Vector2(540f, 960f);
-        Host.PointerDown(from);
-        Host.Frame();
-        Host.PointerDown(from + new Vector2(200f, 0f));
-        Host.Frames(2);
-        Host.PointerUp();
-        Host.Frame();
+        Swipe(new Vector2(200f, 0f));
         Assert.True(DataManager.INSTANCE.GetInvertedXControls());
         Assert.True(Host.RunUntil(() => scene.Game.Playing, 60));
         Assert.True(swipeHint == null);
@@ -152,13 +158,7 @@ public class PresentationTests : EngineTest
 
         Vector3 locator = input.CameraLocator.position;
         Vector3 before = target.position - locator;
-        Vector2 from = new Vector2(540f, 960f);
-        Host.PointerDown(from);
-        Host.Frame();
-        Host.PointerDown(from + new Vector2(300f, 200f));
-        Host.Frames(2);
-        Host.PointerUp();
-        Host.Frame();
+        Swipe(new Vector2(300f, 200f));
         Vector3 after = target.position - locator;
         Assert.False(Near(new Vector3(after.x, 0f, after.z), new Vector3(before.x, 0f, before.z)));
         Assert.Equal(new Vector2(before.x, before.z).magnitude, new Vector2(after.x, after.z).magnitude, 3);
