@@ -1,7 +1,7 @@
 // The start: plays the engine's part for one level. It builds the level's scene (LevelScene), waits until play
-// starts, taps each tile given on the command line in turn (waiting until the player stands idle, then a second
-// as a player would), lets a victory count to its end, and prints the game's own log, then the player's tile and
-// the saved score. The save (Application.persistentDataPath) is continued from run to run.
+// starts and two seconds more, taps each tile given on the command line in turn (waiting until the player stands
+// idle, then two seconds as a player would), lets a victory count to its end, and prints the game's own log,
+// then the player's tile and the saved score. The save (Application.persistentDataPath) is continued from run to run.
 //
 //     dotnet run --project examples/Play -- 01_Orion_01 1.5,0,0 1.5,0,1 2,0,1
 using System;
@@ -26,6 +26,7 @@ public static class Program
             Console.Error.WriteLine("== Play did not start");
             return 1;
         }
+        Host.RunSeconds(2f);
         for (int i = 1; i < args.Length; i++)
         {
             if (!scene.Game.Playing)
