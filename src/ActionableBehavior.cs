@@ -436,10 +436,11 @@ public class ActionableBehavior : MonoBehaviour
 
         if (agent)
         {
-            // Removes index 0, the source added before the move, then turns the constraint off and
-            // restores Playing.
+            // Removes index 0, the source added before the move, then turns the constraint off, puts the
+            // agent on its grid point and restores Playing.
             pc.RemoveSource(0);
             pc.constraintActive = false;
+            agent.localPosition = Helper.RoundToHalf(agent.localPosition);
             GameController.INSTANCE.Playing = true;
         }
 

@@ -1,8 +1,8 @@
 // Level mechanics played through the scene the example builds (LevelScene) on the small levels of tests/Levels,
 // each a row of tiles 0.5 apart from (0,0,0) where the player starts:
 // - Mechanics_Door: the trigger (0.5,0,0) with mask "ID_1, ID_2", the door's tile (1,0,0), off, then (1.5,0,0).
-// - Mechanics_Platform: the trigger (0.5,0,0) with ID_3 where the platform rests, and its other end (2,0,0), off,
-//   beside (2.5,0,0).
+// - Mechanics_Platform: the trigger (0.5,0,0) with ID_3 where the platform rests, and its other end, the trigger
+//   (2,0,0) with ID_3, off, beside (2.5,0,0).
 // - Mechanics_Beam: the prism's trigger (0.5,0,0) with ID_4, the bridge's tile (1,0,0), off, (1.5,0,0) and the
 //   trigger (2,0,0) with ID_6.
 // - Mechanics_Moves: the teleporter (0.5,0,0) linked to (0.5,0,2), then (1,0,2) and the jump (1.5,0,2) over a
@@ -81,6 +81,7 @@ public class MechanicsTests : EngineTest
         LevelScene scene = Play("Mechanics_Platform", s =>
         {
             s.AddLever(Tile(0.5f, 0f), ID.ID_3, LeverType.SwitchDisabled);
+            s.AddLever(Tile(2f, 0f), ID.ID_3, LeverType.SwitchDisabled);
             platform = s.AddPlatforms(Tile(0.5f, 0f), Tile(2f, 0f), ID.ID_3, true);
         });
         Assert.Equal(new[] { Tile(0f, 0f) }, scene.Tap(Tile(2.5f, 0f)));
@@ -95,8 +96,14 @@ public class MechanicsTests : EngineTest
 
         Assert.True(Host.RunUntil(() => scene.Game.Playing, 150));
         Assert.False(platform.InTransition);
-        Assert.True((scene.PlayerTile - Tile(2f, 0f)).magnitude < 0.01f);
-        Assert.Equal(Tile(2.5f, 0f), scene.Tap(Tile(2.5f, 0f)).Last());
+        Assert.Equal(Tile(2f, 0f), scene.PlayerTile);
+
+        // a tap on the platform's tile the player stands on rides it back, and the player walks on from there
+        scene.Tap(Tile(2f, 0f));
+        Assert.True(Host.RunUntil(() => !scene.Game.Playing, 30));
+        Assert.True(Host.RunUntil(() => scene.Game.Playing, 150));
+        Assert.True(Enabled(Tile(0.5f, 0f)));
+        Assert.Equal(Tile(0f, 0f), scene.Tap(Tile(0f, 0f)).Last());
     }
 
     [Fact]
