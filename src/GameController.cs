@@ -6,8 +6,8 @@
  * LevelManager has loaded the level file the intro camera runs (PlayerInput.StartCinematic), and
  * when the intro is over the player stands idle and play starts. EndLevel stops play and opens the
  * victory screen, whose two buttons lead back to the main menu or on to the next level.
- * A level opens in the saved AR mode, which SwitchAR toggles and saves; a camera-focus zone that the
- * player enters takes the camera for CameraFocusTime seconds.
+ * A level opens in the saved AR mode, skipping the intro; SwitchAR toggles and saves the mode. A
+ * camera-focus zone that the player enters takes the camera for CameraFocusTime seconds.
  * The level's help steps (a HelpSteps asset) are marked done as the player acts: the drone is
  * told whether each action was the step expected next, and when it idles it shows the way to the
  * next step it may help with. A level without a drone gets one from the drone prefab.
@@ -114,12 +114,15 @@ public class GameController : MonoBehaviour
     {
         yield return new WaitUntil(() => LevelLoaded);
         print("[Level] " + CurrentLevel + " loaded");
-        _playerInput.StartCinematic();
         // a level opened in AR mode (the saved choice) skips the intro camera for the AR camera
         if (ARMode)
         {
             _playerInput.SkipCinematic();
             _playerInput.SwitchAR();
+        }
+        else
+        {
+            _playerInput.StartCinematic();
         }
 
         yield return new WaitUntil(() => CinematiqueFinished);

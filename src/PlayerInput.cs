@@ -328,6 +328,10 @@ public class PlayerInput : MonoBehaviour
         {
             _tutoCoroutine = StartCoroutine(TutoFirstTime());
         }
+        else
+        {
+            GameController.INSTANCE.CinematiqueFinished = true;
+        }
     }
 
     public void InteruptCinematic()

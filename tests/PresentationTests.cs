@@ -309,10 +309,18 @@ public class PresentationTests : EngineTest
             Assert.True(DataManager.INSTANCE.GetARMode());
             Assert.Equal(1, moves);
 
-            // the next level skips its intro camera and opens on the AR camera
+            // the next level skips its intro (1.5 s) for the AR camera: its hints start once, at
+            // once, and the first swipe starts play; without hints play starts at once
+            scene = LevelScene.Load("CameraIntro");
+            Assert.True(Host.RunUntil(() => UnityEngine.Object.FindObjectOfType<TutoManager>() != null, 30));
+            Host.RunSeconds(2f);
+            Assert.Single(UnityEngine.Object.FindObjectsOfType<TutoManager>());
+            Swipe(new Vector2(200f, 0f));
+            Assert.True(Host.RunUntil(() => scene.Game.Playing, 20));
+            Assert.Single(Log, "Starting tuto routine");
             scene = LevelScene.Load("CameraIntro");
             scene.Game.TutoPrefab = null;
-            Assert.True(Host.RunUntil(() => scene.Game.Playing, 300));
+            Assert.True(Host.RunUntil(() => scene.Game.Playing, 30));
             Assert.Contains("Interupt cinematic (AR Mode)", Log);
             Assert.False(GameObject.Find("CMvcam1_Intro") != null);
             Assert.False(scene.Camera.GetComponent<CinemachineBrain>().enabled);
