@@ -10,7 +10,6 @@ namespace UnityEngine.Animations
     [Flags]
     public enum Axis
     {
-        None = 0,
         X = 1,
         Y = 2,
         Z = 4

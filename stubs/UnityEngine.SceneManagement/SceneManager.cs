@@ -1,30 +1,23 @@
 // Stand-in for outside code: UnityEngine.SceneManagement of the Unity engine. No scene files: a load takes
-// effect at the end of the frame (Host), destroying every object not kept by DontDestroyOnLoad, and raises
-// sceneLoaded so that the host can build the new scene's objects.
-using UnityEngine.Events;
-
+// effect at the end of the frame (Host), destroying every object not kept by DontDestroyOnLoad, and makes the
+// new scene the active one.
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single, Additive }
+    public enum LoadSceneMode { Single }
 
     public struct Scene
     {
         public string name { get; }
-        public int buildIndex { get; }
 
-        internal Scene(string name, int buildIndex)
+        internal Scene(string name)
         {
             this.name = name;
-            this.buildIndex = buildIndex;
         }
     }
 
     public static class SceneManager
     {
-        internal static Scene activeScene = new Scene(string.Empty, -1);
-
-        /// <summary>Raised after a load, once the old scene's objects are gone.</summary>
-        public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
+        internal static Scene activeScene = new Scene(string.Empty);
 
         public static Scene GetActiveScene() { return activeScene; }
 
@@ -40,10 +33,9 @@ namespace UnityEngine.SceneManagement
             Host.pendingScene = Host.BuildScenes[sceneBuildIndex];
         }
 
-        internal static void Loaded(string name, int buildIndex)
+        internal static void Loaded(string name)
         {
-            activeScene = new Scene(name, buildIndex);
-            sceneLoaded?.Invoke(activeScene, LoadSceneMode.Single);
+            activeScene = new Scene(name);
         }
     }
 }

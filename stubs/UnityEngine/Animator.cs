@@ -1,6 +1,6 @@
 // Stand-in for outside code: UnityEngine.Animator, AnimatorStateInfo and StateMachineBehaviour of the Unity
 // engine. There is no animator controller or animation data: the animator keeps its parameters, and each
-// SetTrigger or SetBool starts a state of StateLength seconds. The StateMachineBehaviours that the controller
+// SetTrigger or SetBool starts a state of StateLength (one second). The StateMachineBehaviours that the controller
 // would carry are the host's list Behaviours: each gets OnStateEnter when a state starts and OnStateExit when
 // it has run its length. Changes made in one frame start one state; a state replaced before its end does not
 // exit.
@@ -31,8 +31,8 @@ namespace UnityEngine
         /// A copy made by Object.Instantiate gets its own instances of them, as in the engine.</summary>
         public List<StateMachineBehaviour> Behaviours = new List<StateMachineBehaviour>();
 
-        /// <summary>The stand-in's own member for the host: the length in seconds of each state.</summary>
-        public float StateLength = 1f;
+        /// <summary>The length in seconds of each state.</summary>
+        const float StateLength = 1f;
 
         /// <summary>What the animator is running. It is not copied with the component: a copy (whose field
         /// still points at the original's run) starts afresh, as an instantiated animator does.</summary>

@@ -20,7 +20,6 @@ namespace UnityEngine
 
     public sealed class SpaceAttribute : PropertyAttribute
     {
-        public SpaceAttribute() { }
         public SpaceAttribute(float height) { }
     }
 

@@ -24,8 +24,6 @@ namespace UnityEngine
         }
 
         public static Color operator *(Color a, float b) { return new Color(a.r * b, a.g * b, a.b * b, a.a * b); }
-        public static bool operator ==(Color lhs, Color rhs) { return lhs.Equals(rhs); }
-        public static bool operator !=(Color lhs, Color rhs) { return !lhs.Equals(rhs); }
         public override bool Equals(object other) { return other is Color c && r.Equals(c.r) && g.Equals(c.g) && b.Equals(c.b) && a.Equals(c.a); }
         public override int GetHashCode() { return r.GetHashCode() ^ (g.GetHashCode() << 2) ^ (b.GetHashCode() >> 2) ^ (a.GetHashCode() >> 1); }
 

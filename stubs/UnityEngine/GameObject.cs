@@ -13,8 +13,6 @@ namespace UnityEngine
         internal bool isAsset;
         readonly Transform _transform;
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name, params Type[] components)
         {
             this.name = name;
@@ -58,8 +56,6 @@ namespace UnityEngine
             if (value == activeSelfValue || destroyed) return;
             Host.ChangeActivation(this, () => activeSelfValue = value);
         }
-
-        public bool CompareTag(string tag) { return this.tag == tag; }
 
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 

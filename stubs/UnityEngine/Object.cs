@@ -51,11 +51,6 @@ namespace UnityEngine
             if (go) go.transform.root.gameObject.keptOnLoad = true;
         }
 
-        public static T Instantiate<T>(T original) where T : Object
-        {
-            return (T)Host.Clone(original, null);
-        }
-
         public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
             return (T)Host.Clone(original, parent);

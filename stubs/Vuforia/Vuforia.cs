@@ -1,6 +1,5 @@
 // Stand-in for outside code: the Vuforia AR plug-in. There is no device camera here, so nothing is tracked
 // and virtual buttons never fire by themselves; VuforiaBehaviour keeps its enabled flag.
-using System.Collections.Generic;
 using UnityEngine;
 
 namespace Vuforia
@@ -22,14 +21,9 @@ namespace Vuforia
         void OnButtonReleased(VirtualButtonBehaviour vb);
     }
 
-    /// <summary>A virtual button on an image target: keeps its handlers; with no camera it is never pressed.</summary>
+    /// <summary>A virtual button on an image target: with no camera it is never pressed, so no handler is called.</summary>
     public class VirtualButtonBehaviour : MonoBehaviour
     {
-        readonly List<IVirtualButtonEventHandler> handlers = new List<IVirtualButtonEventHandler>();
-
-        public void RegisterEventHandler(IVirtualButtonEventHandler eventHandler)
-        {
-            if (!handlers.Contains(eventHandler)) handlers.Add(eventHandler);
-        }
+        public void RegisterEventHandler(IVirtualButtonEventHandler eventHandler) { }
     }
 }
