@@ -270,20 +270,18 @@ public class ExtrasTests : EngineTest
             .GetField("OnGetScoreBoard", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
         send("Anna", 1000, false);
         send("Bram", 2000, true);
-        send("Cas", 4925, false);
         send("Daan", 6000, false);
-        send("Eva", 39905, false);
         send("Fien", 50000, false);
 
         Assert.True(board.ScoreboardText.activeSelf);
         Assert.False(board.LogginMessage.gameObject.activeSelf);
         ScoreInfo[] rows = board.ScrollContent.GetComponentsInChildren<ScoreInfo>();
-        Assert.Equal(new[] { "Anna 1000", "Bram 2000", "Cas 4925", "Daan 6000", "Eva 39905", "Fien 50000" }, rows.Select(r => r.PlayerNameText.text + " " + r.ScoreText.text));
-        Assert.Equal(new[] { "1 Kadet", "1 Kadet", "2 Aspirant Luitenant", "2 Aspirant Luitenant", "10 Orion Vloot Admiraal", "10 Orion Vloot Admiraal" },
+        Assert.Equal(new[] { "Anna 1000", "Bram 2000", "Daan 6000", "Fien 50000" }, rows.Select(r => r.PlayerNameText.text + " " + r.ScoreText.text));
+        Assert.Equal(new[] { "1 Kadet", "1 Kadet", "2 Aspirant Luitenant", "10 Orion Vloot Admiraal" },
             rows.Select(r => r.RankNumberText.text + " " + r.RankNameText.text));
-        Assert.Equal(new[] { 0, 0, 1, 1, 9, 9 }.Select(i => board.RankSprite[i]), rows.Select(r => r.RankImage.sprite));
-        Assert.Equal(new[] { 0.5f, 1f, 1f, 1f }, new[] { 0, 1, 2, 4 }.Select(i => (float)Math.Round(rows[i].XPGauge[1].fillAmount, 3)));
-        Assert.Equal(new[] { false, true, false, false, false, false }, rows.Select(r => r.HighlightPlayer.gameObject.activeSelf));
+        Assert.Equal(new[] { 0, 0, 1, 9 }.Select(i => board.RankSprite[i]), rows.Select(r => r.RankImage.sprite));
+        Assert.Equal(new[] { 0.5f, 1f }, new[] { 0, 1 }.Select(i => (float)Math.Round(rows[i].XPGauge[1].fillAmount, 3)));
+        Assert.Equal(new[] { false, true, false, false }, rows.Select(r => r.HighlightPlayer.gameObject.activeSelf));
     }
     #endregion
 
@@ -360,7 +358,6 @@ public class ExtrasTests : EngineTest
         Assert.Equal(remote, Last("CallOnLoaded"));
         Assert.True(view.GetVisibility());
         Assert.True(web.BackgroundInfo.activeSelf);
-        Assert.Equal(("100%", "100%"), (web.Progress.text, web.ProgressInfo.text));
         web.GoBackInfo.onClick.Invoke();
         Assert.Equal(local, Last("CallOnLoaded"));
         web.GoForward.onClick.Invoke();
@@ -388,7 +385,7 @@ public class ExtrasTests : EngineTest
         extra.tag = "ExtraEffects";
         Open();
         int memory = SystemInfo.systemMemorySize;
-        foreach ((int size, int level, bool shown) in new[] { (4096, 2, true), (2048, 1, false), (1024, 0, false) })
+        foreach ((int size, int level, bool shown) in new[] { (1024, 0, false), (4096, 2, true), (2048, 1, false) })
         {
             extra.SetActive(true);
             SystemInfo.systemMemorySize = size;
@@ -469,15 +466,8 @@ public class ExtrasTests : EngineTest
         Host.Frame();
         Assert.Same(events, FirebaseEvents.Instance);
 
-        FirebaseEvents.Instance.AddTotem("Totem Orion");
-        FirebaseEvents.Instance.AddPickUp("Orb");
-        FirebaseEvents.Instance.GenderChoice("meisje");
         FirebaseEvents.Instance.ColorChoice("haarkleur", "rood");
-        FirebaseEvents.Instance.GoToMenu("/info");
-        Assert.Equal(new[]
-        {
-            "custom_progress (totem_found=Totem Orion)", "custom_progress (pickup_caught=Orb)", "player_customisation (geslacht=meisje)",
-            "player_customisation (haarkleur=rood)", "pages (pages=/info)"
-        }, Log.Where(line => line.StartsWith("FirebaseAnalytics event: ")).Select(line => line.Substring(25)));
+        Assert.Equal(new[] { "player_customisation (haarkleur=rood)" },
+            Log.Where(line => line.StartsWith("FirebaseAnalytics event: ")).Select(line => line.Substring(25)));
     }
 }

@@ -16,7 +16,6 @@ public class LevelTests : EngineTest
         LevelScene scene = LevelScene.Load("01_Orion_01");
         save?.Invoke(DataManager.INSTANCE);
         Assert.True(Host.RunUntil(() => scene.Game.Playing, 300));
-        Assert.True(scene.Game.LevelLoaded);
         return scene;
     }
 

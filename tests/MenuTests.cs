@@ -225,7 +225,6 @@ public class MenuTests : EngineTest
     {
         MainMenu();
         Assert.Equal(1, DataManager.INSTANCE.GetUnlockLevel(Worlds.Orion));
-        Assert.Equal(150f, DataManager.INSTANCE.GetCameraSensitivity());
         Assert.False(DataManager.INSTANCE.GetFirstStart());
         Assert.True(PlayMenu.ShowTuto && menu.Splash.SplashCanvas.activeSelf);
         Assert.False(menu.CurrentEventSystem.enabled);

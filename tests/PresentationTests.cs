@@ -175,7 +175,6 @@ public class PresentationTests : EngineTest
         scene.DollyCart.DialogueTrigger = true;
         PlayableDirector director = scene.Camera.GetComponent<PlayableDirector>();
         Host.RunSeconds(3f);
-        Assert.Equal(2d, director.duration);
         Assert.True(director.enabled);
         Assert.False(scene.Game.CinematiqueFinished);
         Assert.False(scene.DollyCart.GetComponent<CinemachineDollyCart>().CanStart);

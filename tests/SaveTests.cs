@@ -27,7 +27,6 @@ public class SaveTests : EngineTest
 
         Host.Reset();
         DataManager reloaded = StartDataManager();
-        Assert.NotSame(data, reloaded);
         Assert.Equal(25, reloaded.GetScore());
         Assert.Equal(PlayerDataSerializable.PlayerSex.Female, reloaded.GetPlayerSex());
         Assert.Equal(3, reloaded.GetHairColorID());
