@@ -6,7 +6,8 @@ namespace UnityEngine
 {
     public class Camera : Behaviour
     {
-        public float fieldOfView { get; set; } = 60f;
+        /// <summary>The vertical field of view in degrees.</summary>
+        const float FieldOfView = 60f;
 
         /// <summary>The first enabled camera on an active object tagged MainCamera.</summary>
         public static Camera main
@@ -23,7 +24,7 @@ namespace UnityEngine
             }
         }
 
-        float TanHalf => (float)Math.Tan(fieldOfView * Mathf.Deg2Rad * 0.5f);
+        float TanHalf => (float)Math.Tan(FieldOfView * Mathf.Deg2Rad * 0.5f);
         static float Aspect => (float)Screen.width / Screen.height;
 
         public Ray ScreenPointToRay(Vector3 position)
