@@ -7,6 +7,7 @@
  */
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Xml;
 using System.Xml.Serialization;
@@ -66,19 +67,19 @@ public class LevelContainerRuntime
 
             // Position is read from the second child's first three attributes as x, y and z, so
             // attributes 1, 0 and 2 give (1, 0, 2).
-            Vector3 position = new Vector3(float.Parse(vList[1].Attributes[0].Value.ToString()),
-                                           float.Parse(vList[1].Attributes[1].Value.ToString()),
-                                           float.Parse(vList[1].Attributes[2].Value.ToString()));
+            Vector3 position = new Vector3(float.Parse(vList[1].Attributes[0].Value.ToString(), CultureInfo.InvariantCulture),
+                                           float.Parse(vList[1].Attributes[1].Value.ToString(), CultureInfo.InvariantCulture),
+                                           float.Parse(vList[1].Attributes[2].Value.ToString(), CultureInfo.InvariantCulture));
             bool enabled;
             // When the type node has no second attribute, the special child is tried, and anything
-            // that is not a boolean there, such as a trigger ID or a coordinate, leaves the point
-            // enabled.
+            // that is not a boolean there, such as a trigger ID or a coordinate, or no special child
+            // at all, leaves the point enabled.
             if (vList[0].Attributes.Count > 1)
             {
                 //Assume that if the enabled attributes exist it will be at the right Flag position.
                 enabled = bool.Parse(vList[0].Attributes[1].Value);
             }
-            else if(!bool.TryParse(vList[SpecialPropertyIndex].Attributes[0].Value, out enabled))
+            else if(vList.Count <= SpecialPropertyIndex || !bool.TryParse(vList[SpecialPropertyIndex].Attributes[0].Value, out enabled))
             {
                 //If the index special is something else the gridpoint was created before an update so it's enable by default.
                 enabled = true;
@@ -102,9 +103,10 @@ public class LevelContainerRuntime
             {
                 case "GridPoint":
                     {
-                        // A plain GridPoint keeps Enabled true from CreateGridPoint and gets no
-                        // NeighbourPosList.
-                        gridList.Add(CreateGridPoint<GridPoint>(pointType, position));
+                        // A plain GridPoint keeps Enabled true from CreateGridPoint.
+                        GridPoint gp = CreateGridPoint<GridPoint>(pointType, position);
+                        gp.NeighbourPosList = new List<Vector3>();
+                        gridList.Add(gp);
                         break;
                     }
                 case "GridWalkable":
@@ -117,14 +119,14 @@ public class LevelContainerRuntime
                     }
                 case "GridTrigger":
                     {
-                        // With two or more attributes on the type node, the mask is read from its
+                        // With three or more attributes on the type node, the mask is read from its
                         // third attribute, otherwise from the special child; Enum.Parse accepts a
                         // name, comma-joined names or a number, so "ID_1, ID_3" gives bits 1 and
                         // 3, value 10.
                         GridTrigger trigger = CreateGridPoint<GridTrigger>(pointType, position);
 
                         // Get ID mask
-                        if (vList[0].Attributes.Count >= 2)
+                        if (vList[0].Attributes.Count >= 3)
                         {
                             trigger.IdMask = (ActionableBehavior.ID)Enum.Parse(typeof(ActionableBehavior.ID), vList[0].Attributes[2].Value);
                         }
@@ -144,9 +146,9 @@ public class LevelContainerRuntime
                         GridMovement gm = CreateGridPoint<GridMovement>(pointType, position);
                         // A movement point uses the special child for its linked position's three
                         // coordinates, which is why its neighbours sit in the fourth child.
-                        Vector3 linkedPosition = new Vector3(float.Parse(vList[SpecialPropertyIndex].Attributes[0].Value.ToString()),
-                                                             float.Parse(vList[SpecialPropertyIndex].Attributes[1].Value.ToString()),
-                                                             float.Parse(vList[SpecialPropertyIndex].Attributes[2].Value.ToString()));
+                        Vector3 linkedPosition = new Vector3(float.Parse(vList[SpecialPropertyIndex].Attributes[0].Value.ToString(), CultureInfo.InvariantCulture),
+                                                             float.Parse(vList[SpecialPropertyIndex].Attributes[1].Value.ToString(), CultureInfo.InvariantCulture),
+                                                             float.Parse(vList[SpecialPropertyIndex].Attributes[2].Value.ToString(), CultureInfo.InvariantCulture));
                         gm.LinkedGridPoint = linkedPosition;
                         gm.NeighbourPosList = new List<Vector3>();
                         gm.Enabled = enabled;
@@ -177,9 +179,9 @@ public class LevelContainerRuntime
                     int neighbourListCount = nList.Count;
                     for (int j = 0; j < neighbourListCount; ++j)
                     {
-                        Vector3 neighbour = new Vector3(float.Parse(nList[j].Attributes[0].Value.ToString()),
-                                                        float.Parse(nList[j].Attributes[1].Value.ToString()),
-                                                        float.Parse(nList[j].Attributes[2].Value.ToString()));
+                        Vector3 neighbour = new Vector3(float.Parse(nList[j].Attributes[0].Value.ToString(), CultureInfo.InvariantCulture),
+                                                        float.Parse(nList[j].Attributes[1].Value.ToString(), CultureInfo.InvariantCulture),
+                                                        float.Parse(nList[j].Attributes[2].Value.ToString(), CultureInfo.InvariantCulture));
 
                         gridList.Last().NeighbourPosList.Add(neighbour);
                     }

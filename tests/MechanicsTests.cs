@@ -10,6 +10,7 @@
 //   the row's end (2.5,0,4).
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -201,9 +202,22 @@ public class MechanicsTests : EngineTest
             + "<GridPoint Class=\"GridMovement\"><Type Name=\"jump\" Enabled=\"true\" /><Position X=\"1\" Y=\"0.5\" Z=\"0\" /><Linked X=\"2\" Y=\"0\" Z=\"0\" />"
             + "<Neighbours><Neighbour X=\"0.5\" Y=\"0\" Z=\"0\" /></Neighbours></GridPoint>"
             + "<GridPoint Class=\"GridWalkable\"><Type Name=\"\" Enabled=\"false\" /><Position X=\"2\" Y=\"0\" Z=\"0\" /><Neighbours /></GridPoint>"
-            + "<GridPoint><Type Name=\"stairs\" Enabled=\"false\" /><Position X=\"2\" Y=\"0.5\" Z=\"0\" /></GridPoint>"
+            + "<GridPoint><Type Name=\"stairs\" Enabled=\"false\" /><Position X=\"2\" Y=\"0.5\" Z=\"0\" />"
+            + "<Neighbours><Neighbour X=\"2\" Y=\"0\" Z=\"0\" /></Neighbours></GridPoint>"
+            + "<GridPoint Class=\"GridWalkable\"><Type Name=\"walkable\" /><Position X=\"2.5\" Y=\"0\" Z=\"0\" /></GridPoint>"
             + "</GridPoints></Level>";
-        List<GridPoint> points = new LevelContainerRuntime().LoadCustom(xml);
+        // read the same on a machine whose culture writes decimals with a comma
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("nl-NL");
+        List<GridPoint> points;
+        try
+        {
+            points = new LevelContainerRuntime().LoadCustom(xml);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
 
         GridTrigger lever = Assert.IsType<GridTrigger>(points[0]);
         Assert.Equal(ID.ID_1 | ID.ID_10, lever.IdMask);
@@ -222,5 +236,9 @@ public class MechanicsTests : EngineTest
         Assert.False(walkable.Enabled);
         Assert.Equal(GridPoint.PointTypeName.stairs, points[4].PointType);
         Assert.True(points[4].Enabled);
+        Assert.Equal(new[] { Tile(2f, 0f) }, points[4].NeighbourPosList);
+        GridWalkable bare = Assert.IsType<GridWalkable>(points[5]);
+        Assert.Equal(Tile(2.5f, 0f), bare.Position);
+        Assert.True(bare.Enabled);
     }
 }
