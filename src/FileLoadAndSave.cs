@@ -43,9 +43,15 @@ public static class FileLoadAndSave
 
             FileStream saveFileStream = File.Open(Application.persistentDataPath + "/" + fileName + ".gd",FileMode.Open);
 
-            object saveFile = formatter.Deserialize(saveFileStream);
-
-            saveFileStream.Close();
+            object saveFile;
+            try
+            {
+                saveFile = formatter.Deserialize(saveFileStream);
+            }
+            finally
+            {
+                saveFileStream.Close();
+            }
 
             return saveFile;
         }

@@ -68,5 +68,9 @@ public class SaveTests : EngineTest
             new BinaryFormatter().Serialize(file, new Color(1f, 0f, 0f));
         }
         Assert.Throws<SerializationException>(() => FileLoadAndSave.LoadFile("foreign"));
+
+        // the refused file is let go, so a save can replace it
+        FileLoadAndSave.SaveFile(25, "foreign");
+        Assert.Equal(25, FileLoadAndSave.LoadFile("foreign"));
     }
 }
