@@ -216,7 +216,10 @@ public class EnemyAI : MonoBehaviour
 	private void OnDisable()
 	{
 		_enemyAgent.OnEnemyStopMoving -= MoveIsFinish;
-		((Component)Player).GetComponent<Agent>().OnPlatform -= PlayIsOnPlatform;
+		if (Player != null)
+		{
+			((Component)Player).GetComponent<Agent>().OnPlatform -= PlayIsOnPlatform;
+		}
 	}
 
 	private void Update()
@@ -280,7 +283,10 @@ public class EnemyAI : MonoBehaviour
 									ExclamationMark.Play();
 								}
 								_previousBehaviours = _behaviours;
-								_chasingDelay = StartCoroutine(GoToChasingDelay(DelayBeforChasing));
+								if (_chasingDelay == null)
+								{
+									_chasingDelay = StartCoroutine(GoToChasingDelay(DelayBeforChasing));
+								}
 							}
 						}
 						else if (_behaviours == EnemyBehaviours.LookingFor || _behaviours == EnemyBehaviours.Patrol)
@@ -340,7 +346,10 @@ public class EnemyAI : MonoBehaviour
 										ExclamationMark.Play();
 									}
 									_previousBehaviours = _behaviours;
-									_chasingDelay = StartCoroutine(GoToChasingDelay(DelayBeforChasing));
+									if (_chasingDelay == null)
+									{
+										_chasingDelay = StartCoroutine(GoToChasingDelay(DelayBeforChasing));
+									}
 								}
 							}
 							else if (_behaviours == EnemyBehaviours.LookingFor || _behaviours == EnemyBehaviours.Patrol)

@@ -105,6 +105,17 @@ public class CompanionTests : EngineTest
         Assert.Equal(Tile(0f, 0f), scene.PlayerTile);
         Assert.Equal(Tile(1f, 0.5f), enemy.transform.localPosition);
         Assert.Equal(EnemyAI.EnemyBehaviours.Sleeping, enemy.Behaviours);
+
+        // now the player stops within its reach: it chases once its delay is over, and again only after its
+        // whole delay when the player comes back from the checkpoint
+        enemy.DelayBeforChasing = 3f;
+        scene.Tap(Tile(1f, 0f));
+        Assert.True(Host.RunUntil(() => scene.PlayerAgent.ActionState == Agent.AgentActionState.Dead, 120));
+        scene.CheckpointButton.onClick.Invoke();
+        scene.Tap(Tile(1f, 0f));
+        Host.RunSeconds(1.5f);
+        Assert.Equal(EnemyAI.EnemyBehaviours.Sleeping, enemy.Behaviours);
+        Assert.True(Host.RunUntil(() => scene.PlayerAgent.ActionState == Agent.AgentActionState.Dead, 90));
     }
 
     [Fact]
@@ -136,6 +147,29 @@ public class CompanionTests : EngineTest
         Assert.Equal(4.5f, agent.Parameters.MoveSpeed);
         Assert.True(Host.RunUntil(() => scene.PlayerAgent.ActionState == Agent.AgentActionState.Dead, 60));
         Assert.True(scene.Menu.CheckpointCanvas.activeSelf);
+    }
+
+    [Fact]
+    public void AnIdleEnemyThatSeesThePlayerChasesItOnlyAfterItsDelayAgainAfterTheCheckpoint()
+    {
+        EnemyAI enemy = null;
+        LevelScene scene = Play("EnemyCorridor", s =>
+        {
+            s.AddDrone(Tile(3.5f, 0f), DroneAI.DroneMoveStyle.Free);
+            enemy = s.AddEnemy(Tile(2f, 0f), EnemyAI.EnemyBehaviours.Idle, Vector3.left);
+            enemy.DelayBeforChasing = 3f;
+        });
+
+        // the player stands in its view from the start: it chases once its delay is over and catches it
+        Host.RunSeconds(2.5f);
+        Assert.Equal(EnemyAI.EnemyBehaviours.Idle, enemy.Behaviours);
+        Assert.True(Host.RunUntil(() => scene.PlayerAgent.ActionState == Agent.AgentActionState.Dead, 60));
+
+        // back at the checkpoint, still in its view: it waits its whole delay again
+        scene.CheckpointButton.onClick.Invoke();
+        Host.RunSeconds(2.5f);
+        Assert.Equal(EnemyAI.EnemyBehaviours.Idle, enemy.Behaviours);
+        Assert.True(Host.RunUntil(() => enemy.Behaviours == EnemyAI.EnemyBehaviours.Chasing, 30));
     }
 
     #endregion
