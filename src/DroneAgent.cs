@@ -306,6 +306,8 @@ public class DroneAgent : Agent
         if (_isShowingPath)
         {
             _isShowingPath = false;
+            _droneAnimationController.CanTurn = true;
+            ActiveConstraint(false);
         }
 
         _finishPath = true;

@@ -186,19 +186,19 @@ public class DroneCinematicController : MonoBehaviour
     private IEnumerator DoGoUp()
     {
         float time = 0f;
-        float lenght = (transform.localPosition + Vector3.up * 500f).magnitude;
+        // Mirrors DoGoDown: the target is 500 units above the start, and progress speed uses the
+        // start spot's distance from the parent's origin, so the lift takes as long as the descent.
+        Vector3 posToGo = transform.localPosition + Vector3.up * 500f;
+        float lenght = transform.localPosition.magnitude;
 
         while (time <= 1f)
         {
-            // The target is rebuilt from the current position, so each frame rises GoUpCurve(time)
-            // times 500 units.
-            transform.localPosition = Vector3.Lerp(transform.localPosition, transform.localPosition + Vector3.up * 500f, GoUpCurve.Evaluate(time));
+            transform.localPosition = Vector3.Lerp(transform.localPosition, posToGo, GoUpCurve.Evaluate(time));
             time += Time.deltaTime * MoveSpeed / lenght;
             yield return new WaitForEndOfFrame();
         }
 
-        // Adds a further 500 units above wherever the loop ended.
-        transform.localPosition = transform.localPosition + Vector3.up * 500f;
+        transform.localPosition = posToGo;
 
         yield return new WaitForSeconds(2f);
         gameObject.SetActive(false);

@@ -191,6 +191,8 @@ public class CompanionTests : EngineTest
         Assert.Equal("Idle", Beep(drone));
         Assert.Equal(new[] { Tile(1f, 0f), Tile(1.5f, 0f), Tile(2f, 0f) }, Walk(drone.transform, 1.5f));
         Assert.Equal(Tile(1.5f, 0f), scene.PlayerTile);
+        // the way shown, it turns to look around again
+        Assert.True(drone.GetComponent<DroneAnimationController>().CanTurn);
     }
 
     [Fact]

@@ -243,9 +243,12 @@ public class PresentationTests : EngineTest
         Assert.True(Host.RunUntil(() => forward.GetComponent<Rigidbody>().velocity.y < 0f, 3));
         Assert.True(Host.RunUntil(() => down.transform.position == new Vector3(0f, 0f, 9f), 150));
 
+        // at its usual speed it rises to 500 above its spot in about two seconds, then is put away
+        down.MoveSpeed = 4.5f;
         down.GoUp();
         Assert.True(Host.RunUntil(() => down.transform.position.y > 100f, 60));
-        Assert.True(Host.RunUntil(() => !down.gameObject.activeSelf, 300));
+        Assert.True(Host.RunUntil(() => !down.gameObject.activeSelf, 150));
+        Assert.Equal(new Vector3(0f, 500f, 9f), down.transform.position);
     }
 
     [Fact]
