@@ -119,6 +119,12 @@ public class NavManager : MonoBehaviour
 
                         openList.Add(gridPoint);
                     }
+                    else if (openList.Contains(neighbour) && gp.GScore + Vector3.Distance(gp.Position, neighbour.Position) < neighbour.GScore)
+                    {
+                        // A shorter route to a point already in the open list takes its place.
+                        neighbour.GScore = gp.GScore + Vector3.Distance(gp.Position, neighbour.Position);
+                        neighbour.ParentNode = gp;
+                    }
                 }
             }
 
@@ -205,7 +211,7 @@ public class NavManager : MonoBehaviour
             position = checkPositions[0];
         }
 
-        foreach (GridPoint gridPoint in LevelManager.LevelDictionary[position].NeighbourList)
+        foreach (GridPoint gridPoint in LevelManager.LevelDictionary.TryGetValue(position, out GridPoint point) ? point.NeighbourList : new List<GridPoint>())
         {
             if (gridPoint.PointType == GridPoint.PointTypeName.walkable || gridPoint.PointType == GridPoint.PointTypeName.stairs)
             {
@@ -221,7 +227,7 @@ public class NavManager : MonoBehaviour
         }
 
         print("No gridpoint available");
-        return position;
+        return wordlPos ? position + transform.position : position;
     }
 
     /// <summary>

@@ -217,6 +217,10 @@ public class CompanionTests : EngineTest
         }, 120);
         Assert.True(highest >= 10f);
         Assert.True(Host.RunUntil(() => drone.transform.localPosition == Tile(1f, 0f), 60));
+
+        // a spot off the grid has no tile beside it: the spot itself is given back
+        Assert.Equal(Tile(5f, 5f), NavManager.INSTANCE.GetWalkableNeighbour(Tile(5f, 5f)));
+        Assert.Contains("No gridpoint available", Log);
     }
 
     [Fact]
