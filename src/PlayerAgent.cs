@@ -82,9 +82,9 @@ public class PlayerAgent : Agent
         Vector3 posScore = new Vector3(100f, Screen.height - 20, 10);
         while (time < 1.0f)
         {
-            posPickup = Camera.main.ScreenToWorldPoint(Vector3.Lerp(posPickup, posScore, time));
+            Vector3 posTarget = Camera.main.ScreenToWorldPoint(Vector3.Lerp(posPickup, posScore, time));
             time = Mathf.MoveTowards(time, 1.0f, Time.deltaTime);
-            pickupTransform.position = Vector3.Lerp(pickupTransform.position, posPickup, 0.1f);
+            pickupTransform.position = Vector3.Lerp(pickupTransform.position, posTarget, 0.1f);
             yield return null;
         }
         MenuController.INSTANCE.CollectPickup();

@@ -82,11 +82,19 @@ public class LevelTests : EngineTest
         LevelScene scene = Play(save => save.AddCollectible(new CollectibleSerializable("Orion totem", 1, true)));
         GameObject checkpoint = GameObject.FindGameObjectsWithTag("Checkpoint")[0];
         GameObject trophy = GameObject.FindGameObjectsWithTag("Collectible")[0];
+        GameObject pickup = GameObject.FindGameObjectsWithTag("Pickup")[0];
 
         scene.Tap(Tile(1.5f, 0f));
         Assert.Equal(Tile(1.5f, 0f), scene.Game.Checkpoint);
         Assert.True(checkpoint == null);
-        Assert.True(Host.RunUntil(() => scene.Score.PickupCollected == 1, 300));
+        // the pickup flies towards the score in the screen's top left corner before it counts
+        Vector2 seen = Vector2.zero;
+        Assert.True(Host.RunUntil(() =>
+        {
+            if (pickup != null) seen = Camera.main.WorldToScreenPoint(pickup.transform.position);
+            return scene.Score.PickupCollected == 1;
+        }, 300));
+        Assert.True((seen - new Vector2(100f, Screen.height - 20)).magnitude < 300f, seen.ToString());
         Assert.Empty(GameObject.FindGameObjectsWithTag("Pickup"));
 
         scene.Tap(Tile(1.5f, 1f));
