@@ -54,7 +54,7 @@ public class EndCinematique : MonoBehaviour
         }
         else
         {
-            Destroy(EndCinematique.INSTANCE);
+            Destroy(this);
         }
         // Credits start hidden, and the director stays off until LateInit enables it so the
         // Timeline cannot start early.
@@ -233,6 +233,9 @@ public class EndCinematique : MonoBehaviour
 
     private IEnumerator FinishCine(float time)
     {
+        // Counts from the Timeline's start, which LateInit gives a few seconds after Init.
+        yield return new WaitUntil(() => GetComponent<UnityEngine.Playables.PlayableDirector>().state == UnityEngine.Playables.PlayState.Playing);
+
         // Waits on scaled time, so holding the speedup shortens it; the camera brain is switched
         // off 4 s before the Timeline ends.
         yield return new WaitForSeconds(time - 4f);

@@ -267,6 +267,7 @@ public class PresentationTests : EngineTest
         Assert.True(Host.RunUntil(() => cinematic.BlackFade.alpha >= 1f, 150));
         Assert.True(cinematic.CameraBrain.enabled);
         Assert.True(Host.RunUntil(() => director.state == PlayState.Playing, 90));
+        float playing = Time.time;
         Assert.False(scene.Menu.Buttons.activeSelf);
         Assert.True(Host.RunUntil(() => scene.PlayerTile == new Vector3(122f, 14f, -1.5f), 60));
         Assert.True(Host.RunUntil(() => scene.PlayerTile == new Vector3(128f, 20.5f, -1.5f), 180));
@@ -274,9 +275,13 @@ public class PresentationTests : EngineTest
         Assert.True(Host.RunUntil(() => cinematic.Teleport.localScale.y > 8.5f, 30));
         Assert.False(scene.Victory.CanvasGroupVictory.gameObject.activeSelf);
 
-        Assert.True(Host.RunUntil(() => scene.Victory.CanvasGroupVictory.gameObject.activeSelf, 120));
+        // the camera brain goes off 4 s before the timeline's end, and the level ends 4 s after it
+        Assert.True(Host.RunUntil(() => !cinematic.CameraBrain.enabled, 120));
+        Assert.True(Time.time - playing >= 15.9f);
+        Assert.True(Host.RunUntil(() => director.state != PlayState.Playing, 150));
+        Assert.False(scene.Victory.CanvasGroupVictory.gameObject.activeSelf);
+        Assert.True(Host.RunUntil(() => scene.Victory.CanvasGroupVictory.gameObject.activeSelf, 150));
         Assert.Contains("[Level] 03_Tisti_06 finished", Log);
-        Assert.False(cinematic.CameraBrain.enabled);
         Assert.True(Host.RunUntil(() => !cinematic.gameObject.activeSelf, 60));
     }
 
