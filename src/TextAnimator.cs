@@ -115,7 +115,7 @@ public class TextAnimator : MonoBehaviour
 
         _dialogueManager = GetComponentInParent<DialogueManager>();
 
-        if(_TextToAnimate.text.Contains("<Huidige speler rang>") || _TextToAnimate.text.Contains("<huidige speler rang>"))
+        if(_TextToAnimate.text.Contains("<Huidige speler rang>"))
         {
             _TextToAnimate.text = _TextToAnimate.text.Replace("<Huidige speler rang>", Helper.AddSpacesToSentence(DataManager.INSTANCE.GetPlayerRank().ToString()));
         }
@@ -151,7 +151,7 @@ public class TextAnimator : MonoBehaviour
             return;
         }
 
-        if(!_canClick && !_dialogueManager.CanBePass)
+        if(!_canClick && (_dialogueManager == null || !_dialogueManager.CanBePass))
             return;
 
         char[] specialChar = { '\\' };

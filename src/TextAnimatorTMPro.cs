@@ -85,6 +85,7 @@ public class TextAnimatorTMPro : MonoBehaviour {
     {
         if (GetComponent<TutoBehavior>() != null)
         {
+            _TextToAnimate = GetComponent<TextMeshProUGUI>();
             AutoStart = false;
         }
         else
@@ -298,11 +299,12 @@ public class TextAnimatorTMPro : MonoBehaviour {
 			else if (charToAdd == "<")
 			{
 				int strlength2= 0;
-				strlength2 = strToDisplay.Split(@">"[0])[0].Length;
+				strlength2 = strToDisplay.IndexOf('>', strlength) - strlength + 1;
 				print("Length : " + strlength2);
 				print("str : " + strToDisplay);
 				charToAdd = strToDisplay.Substring(strlength, strlength2);
                 targetText = targetText + charToAdd;
+				strlength += strlength2 - 1;
 			}
 			else
 			{

@@ -86,7 +86,7 @@ public class TutoBehavior : MonoBehaviour
 
     void Update()
     {
-        if (_IsShown && Input.touchCount > 0)
+        if (_IsShown && Input.touchCount > 0 && GetComponent<TextAnimator>())
         {
             GetComponent<TextAnimator>().ShowAllText();
         }
@@ -159,13 +159,13 @@ public class TutoBehavior : MonoBehaviour
             }
             if (GetComponent<TextAnimator>())
             {
-                GetComponent<TextAnimator>().SetTextToDisplay(Texts[0]);
-                GetComponent<TextAnimator>().StartAnim(GetComponent<TargetPosition>().Delay);
+                GetComponent<TextAnimator>().SetTextToDisplay(TextBox.text);
+                GetComponent<TextAnimator>().StartAnim(GetComponent<TargetPosition>() ? GetComponent<TargetPosition>().Delay : 0f);
                 
             }
 
             //second
-            if (thisActionable.LinkedGridPoint != Vector3.zero)
+            if (thisActionable != null && thisActionable.LinkedGridPoint != Vector3.zero)
             {
                 PlayerAgent.INSTANCE.GetComponent<PlayerInput>().PointAtPosition(thisActionable.LinkedGridPoint);
             }

@@ -457,6 +457,26 @@ public class ExtrasTests : EngineTest
     }
 
     [Fact]
+    public void TextAnimatorsPutInTheRankAndTypeTagsWhole()
+    {
+        new GameObject("Data", typeof(DataManager));
+        Text rank = Make("Rank", null, typeof(Text)).GetComponent<Text>();
+        rank.text = "Je rang: <huidige speler rang>";
+        rank.gameObject.AddComponent<TextAnimator>();
+        // a TextMeshPro animator on a dialogue, whose text holds a tag
+        TextMeshProUGUI dialogue = Make("Dialogue", null, typeof(TextMeshProUGUI), typeof(TutoBehavior)).GetComponent<TextMeshProUGUI>();
+        dialogue.text = "Goed <b>gedaan</b>!";
+        TextAnimatorTMPro animator = dialogue.gameObject.AddComponent<TextAnimatorTMPro>();
+        animator.SpecialChars = new[] { "#" };
+        Open();
+
+        Assert.Equal("Je rang: Kadet", rank.text);
+        animator.StartAnim();
+        Host.RunSeconds(4f);
+        Assert.Equal("Goed <b>gedaan</b>!", dialogue.text);
+    }
+
+    [Fact]
     public void AnalyticsEventsGoThroughFirebaseOnceCollectionIsSwitchedOn()
     {
         FirebaseAnalytics.SetAnalyticsCollectionEnabled(false);

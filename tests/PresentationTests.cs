@@ -90,6 +90,35 @@ public class PresentationTests : EngineTest
     }
 
     [Fact]
+    public void ADialogueWithoutATriggerOfItsOwnTypesTheTextItPickedAtRandom()
+    {
+        LevelScene scene = Play("DialogueLevel");
+        string[] texts = { "Een", "Twee", "Drie", "Vier" };
+        for (int i = 0; i < 4; i++)
+        {
+            GameObject box = new GameObject("Tuto Willekeurig", typeof(RectTransform));
+            box.transform.SetParent(scene.Dialogues.transform, false);
+            box.AddComponent<TargetPosition>();
+            DialogueBehavior dialogue = box.AddComponent<DialogueBehavior>();
+            dialogue.RandomText = true;
+            dialogue.Texts.AddRange(texts);
+            dialogue.CharacterSprites.Add(new Sprite());
+            dialogue.CharacterImage = new GameObject("Character", typeof(RectTransform)).AddComponent<Image>();
+            dialogue.TextBox = new GameObject("Text", typeof(RectTransform)).AddComponent<Text>();
+            box.AddComponent<TextAnimator>().SpecialChars = new[] { "#" };
+            Host.Frame();
+
+            dialogue.Show(true);
+            string picked = dialogue.TextBox.text;
+            Assert.Contains(picked, texts);
+            Host.RunSeconds(1.5f);
+            Assert.Equal(picked, dialogue.TextBox.text);
+            dialogue.Show(false);
+            Assert.True(Host.RunUntil(() => dialogue == null, 60));
+        }
+    }
+
+    [Fact]
     public void TheHintsWaitForTheFirstSwipeWhichSetsTheXAxisThenTheTapHintFadesOnTheFirstMoveAndAHintZoneShowsItAgain()
     {
         LevelScene scene = LevelScene.Load("CameraIntro");
