@@ -85,7 +85,7 @@ public class ScoreInfo : MonoBehaviour
             {
                 for (int i = 0; i < XPGauge.Length; i++)
                 {
-                    XPGauge[i].fillAmount = 1f / PrevKvp.Key * score;
+                    XPGauge[i].fillAmount = 1f / closest * score;
                 }
             }
         }

@@ -280,7 +280,7 @@ public class ExtrasTests : EngineTest
         Assert.Equal(new[] { "1 Kadet", "1 Kadet", "2 Aspirant Luitenant", "10 Orion Vloot Admiraal" },
             rows.Select(r => r.RankNumberText.text + " " + r.RankNameText.text));
         Assert.Equal(new[] { 0, 0, 1, 9 }.Select(i => board.RankSprite[i]), rows.Select(r => r.RankImage.sprite));
-        Assert.Equal(new[] { 0.5f, 1f }, new[] { 0, 1 }.Select(i => (float)Math.Round(rows[i].XPGauge[1].fillAmount, 3)));
+        Assert.Equal(new[] { 0.5f, 1f, 0.719f }, new[] { 0, 1, 2 }.Select(i => (float)Math.Round(rows[i].XPGauge[1].fillAmount, 3)));
         Assert.Equal(new[] { false, true, false, false }, rows.Select(r => r.HighlightPlayer.gameObject.activeSelf));
     }
     #endregion
