@@ -104,8 +104,8 @@ public class CircleRotation : MonoBehaviour {
             if (Mathf.Round(_rectTransform.localEulerAngles.z * 10) / 10 != Mathf.Round(_targetRotation.z * 10) / 10) {
 
                 // Fix for angle bug
-                if (_targetRotation.y == 360) {
-                    _targetRotation = new Vector3(0f, 359.9f, 0f);
+                if (_targetRotation.z == 360) {
+                    _targetRotation = new Vector3(0f, 0f, 359.9f);
                 }
 
                 _rectTransform.localEulerAngles = Vector3.Lerp(_rectTransform.localEulerAngles, _targetRotation, .1f);
@@ -120,6 +120,7 @@ public class CircleRotation : MonoBehaviour {
         {
             StopCoroutine(randomRatation);
             randomRatation = null;
+            KnobEndDrag();
         }
 
         _mousePos = Input.mousePosition;
@@ -149,7 +150,7 @@ public class CircleRotation : MonoBehaviour {
 
 
         int _colorID = Mathf.FloorToInt(_targetRotation.z / _colorAngle);
-        if (_colorID == 12)
+        if (_colorID == _colorNumber)
         {
             _colorID = 0;
         }

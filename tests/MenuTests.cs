@@ -353,6 +353,7 @@ public class MenuTests : EngineTest
     {
         Save();
         MainMenu();
+        hair.ColorsList.RemoveRange(8, 4);
         Button female = character.FemaleGender.GetComponent<Button>();
         female.onClick.AddListener(() =>
         {
@@ -368,20 +369,29 @@ public class MenuTests : EngineTest
         Assert.True(Logged("geslacht=jongen") && female.interactable);
         Assert.False(character.MaleGender.GetComponent<Button>().interactable);
 
-        // Dragging the hair wheel from 0 to 100 degrees snaps it back to the colour at 90 degrees (ID 3).
+        // Dragging the wheel of eight colours from 0 to 100 degrees snaps it back to the colour at 90 degrees (ID 2);
+        // dragging it on to 355 degrees snaps it to the full turn, the first colour.
         Vector2 centre = Screen(hair);
-        Host.PointerDown(centre + new Vector2(200f, 0f));
-        Host.Frame();
-        hair.KnobDown();
-        Host.PointerDown(centre + 200f * new Vector2((float)Math.Cos(100 * Math.PI / 180), (float)Math.Sin(100 * Math.PI / 180)));
-        Host.Frame();
-        hair.KnobDrag();
-        Host.PointerUp();
-        Host.Frame();
-        hair.KnobEndDrag();
-        Assert.Equal(3, DataManager.INSTANCE.GetHairColorID());
-        Assert.Equal(hair.ColorsList[3], hair.PlayerMaleMat.GetColor("_HairColor"));
-        Assert.True(Logged("karakter_haarkleur=" + hair.ColorsList[3]));
+        Action<float, float> turn = (from, to) =>
+        {
+            Host.PointerDown(centre + 200f * new Vector2((float)Math.Cos(from * Math.PI / 180), (float)Math.Sin(from * Math.PI / 180)));
+            Host.Frame();
+            hair.KnobDown();
+            Host.PointerDown(centre + 200f * new Vector2((float)Math.Cos(to * Math.PI / 180), (float)Math.Sin(to * Math.PI / 180)));
+            Host.Frame();
+            hair.KnobDrag();
+            Host.PointerUp();
+            Host.Frame();
+            hair.KnobEndDrag();
+        };
+        turn(0f, 100f);
+        Assert.Equal(2, DataManager.INSTANCE.GetHairColorID());
+        Assert.Equal(hair.ColorsList[2], hair.PlayerMaleMat.GetColor("_HairColor"));
+        Assert.True(Logged("karakter_haarkleur=" + hair.ColorsList[2]));
+        Host.RunSeconds(1f);
+        turn(0f, -95f);
+        Assert.Equal(0, DataManager.INSTANCE.GetHairColorID());
+        Assert.Equal(hair.ColorsList[0], hair.PlayerMaleMat.GetColor("_HairColor"));
 
         female.onClick.Invoke();
         Host.RunSeconds(2f);
