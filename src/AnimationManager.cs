@@ -143,7 +143,7 @@ public abstract class AnimationManager : MonoBehaviour
     }
     public void LeverStopEarly()
     {
-        _animator.SetBool("StopLever", false);
+        _animator.SetBool("StopLever", true);
     }
 
     public virtual void JumpEnd()

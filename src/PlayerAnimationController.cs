@@ -40,6 +40,12 @@ public class PlayerAnimationController : AnimationManager
 
     public void StopActionIdle()
     {
+        if (_doActionIdle != null)
+        {
+            StopCoroutine(_doActionIdle);
+            _doActionIdle = null;
+            _idleTime = 0.0f;
+        }
         _animator.SetFloat("WalkBlend", .01f);
     }
     public override void JumpEnd()

@@ -245,7 +245,7 @@ public class PlayerInput : MonoBehaviour
         // angling the target along the horizon off the locator
         _targetPositionConstraint.translationOffset = new Vector3(0, Mathf.Clamp(_targetPositionConstraint.translationOffset.y + rotate.y, _cameraMinAngle, _cameraMaxAngle), 0);
         float zoomCameraValue = Mathf.Lerp(4, 7.5f, Mathf.InverseLerp(_cameraMinAngle, _cameraMaxAngle,
-            _targetPositionConstraint.translationOffset.y + rotate.y));
+            _targetPositionConstraint.translationOffset.y));
         GameController.INSTANCE.SpringJointCamera.minDistance = zoomCameraValue;
         GameController.INSTANCE.SpringJointCamera.maxDistance = zoomCameraValue;
     }
@@ -311,6 +311,11 @@ public class PlayerInput : MonoBehaviour
     public void SkipCinematic()
     {
         print("Interupt cinematic (AR Mode)");
+        if (_cinematicCoroutine != null)
+        {
+            StopCoroutine(_cinematicCoroutine);
+            _cinematicCoroutine = null;
+        }
         _mainCameraTransform = GameController.INSTANCE.MainCameraTransform;
         _playableDirector = _mainCameraTransform.GetComponent<PlayableDirector>();
 
