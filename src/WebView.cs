@@ -36,16 +36,22 @@ public class WebView : MonoBehaviour
             cb: (msg) =>
             {
                 Debug.Log(string.Format("CallFromJS[{0}]", msg));
-                status.text = msg;
-                status.GetComponent<Animation>().Play();
+                if (status != null)
+                {
+                    status.text = msg;
+                    status.GetComponent<Animation>().Play();
+                }
             },
             transparent: false,
             ua: "",
             err: (msg) =>
             {
                 Debug.Log(string.Format("CallOnError[{0}]", msg));
-                status.text = msg;
-                status.GetComponent<Animation>().Play();
+                if (status != null)
+                {
+                    status.text = msg;
+                    status.GetComponent<Animation>().Play();
+                }
             },
             ld: (msg) =>
             {
