@@ -461,7 +461,7 @@ public abstract class Agent : MonoBehaviour
             emission.enabled = false;
         }
 
-        if (_soundEffect != null && !_soundEffect.GetComponent<AudioSource>().isPlaying)
+        if (_soundEffect != null && _soundEffect.GetComponent<AudioSource>().isPlaying)
         {
 
             _soundEffect.GetComponent<AudioSource>().Stop();

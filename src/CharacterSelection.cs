@@ -79,7 +79,7 @@ public class CharacterSelection : MonoBehaviour
         }
         else
         {
-            Destroy(INSTANCE);
+            Destroy(this);
         }
     }
 

@@ -101,7 +101,7 @@ public class Collectible : MonoBehaviour
             transform.localScale = scale * ScaleCurve.Evaluate(time / AnimationTime);
             yield return null;
         }
-        GameObject go = Instantiate(PickupParticles, transform.localPosition, Quaternion.identity, transform);
+        GameObject go = Instantiate(PickupParticles, transform.position, Quaternion.identity, transform);
         go.transform.localRotation = Quaternion.identity;
         Destroy(gameObject, 2f);
     }

@@ -19,6 +19,7 @@ public class EffectsManager : MonoBehaviour
         if (INSTANCE != null)
         {
             Destroy(gameObject);
+            return;
         }
 
         INSTANCE = this;

@@ -35,7 +35,7 @@ public class ScrollTrophies : MonoBehaviour
     /// </summary>
     private bool _canDrag = true;
     /// <summary>
-    /// Stays false until Init has built the ring, so drags before that do nothing.
+    /// Stays false until Init has built the ring, so drags and releases before that do nothing.
     /// </summary>
     private bool _canScroll;
 
@@ -109,6 +109,11 @@ public class ScrollTrophies : MonoBehaviour
 
     void OnMouseUp () 
     {
+        if (!_canScroll)
+        {
+            return;
+        }
+
         // Remainder of the angle within one snap step; past half a step the angle rounds up,
         // otherwise down. With eight trophies (45°), 130° leaves 40 and rounds to 135, while 100°
         // leaves 10 and rounds to 90.

@@ -44,6 +44,10 @@ public class WorldSelection : MonoBehaviour
                 if (hitTransform.tag.Equals("Pickup"))
                     _lastMouseClick = Input.mousePosition;
             }
+            else
+            {
+                hitTransform = null;
+            }
         }
         else if (Input.GetMouseButtonUp(0))
         {
