@@ -17,7 +17,7 @@ public class EnemyAI : MonoBehaviour
 		CatchPlayer = 7
 	}
 
-	public delegate void Action(global::UnityEngine.Vector3 posLookAt);
+	public delegate void Action(Vector3 posLookAt);
 
 	[Header("Enemy AI Properties")]
 	[Space(5f)]
@@ -77,7 +77,7 @@ public class EnemyAI : MonoBehaviour
 	[HideInInspector]
 	public Transform Player;
 
-	public global::UnityEngine.Material ViewMaterial;
+	public Material ViewMaterial;
 
 	private EnemyBehaviours _behaviours;
 
@@ -132,8 +132,8 @@ public class EnemyAI : MonoBehaviour
 	private void Awake()
 	{
 		_reloaded = false;
-		_startRot = base.transform.forward;
-		base.transform.GetChild(2).GetComponent<MeshRenderer>().shadowCastingMode = ShadowCastingMode.Off;
+		_startRot = transform.forward;
+		transform.GetChild(2).GetComponent<MeshRenderer>().shadowCastingMode = ShadowCastingMode.Off;
 		StartCoroutine(LateInit());
 	}
 
@@ -146,7 +146,7 @@ public class EnemyAI : MonoBehaviour
 		PatrolWay = true;
 		if (_startPos != Vector3.zero)
 		{
-			base.transform.localPosition = _startPos;
+			transform.localPosition = _startPos;
 			StartGridPoint = _startPos;
 		}
 		_behaviours = StartBehaviour;
@@ -154,20 +154,20 @@ public class EnemyAI : MonoBehaviour
 		{
 		case EnemyBehaviours.Idle:
 			Catch = false;
-			SleepyView.SetActive(value: false);
-			PatrolView.SetActive(value: true);
+			SleepyView.SetActive(false);
+			PatrolView.SetActive(true);
 			Sleeping.Stop();
 			break;
 		case EnemyBehaviours.Patrol:
 			Catch = false;
-			SleepyView.SetActive(value: false);
-			PatrolView.SetActive(value: true);
+			SleepyView.SetActive(false);
+			PatrolView.SetActive(true);
 			Sleeping.Stop();
 			if (EndGridPoint != Vector3.zero)
 			{
 				if (StartGridPoint != Vector3.zero)
 				{
-					base.transform.localPosition = StartGridPoint;
+					transform.localPosition = StartGridPoint;
 				}
 				StartCoroutine(GoToPatrolOnStart(EndGridPoint));
 			}
@@ -178,22 +178,22 @@ public class EnemyAI : MonoBehaviour
 			break;
 		case EnemyBehaviours.Chasing:
 			Catch = false;
-			SleepyView.SetActive(value: false);
-			PatrolView.SetActive(value: true);
+			SleepyView.SetActive(false);
+			PatrolView.SetActive(true);
 			Sleeping.Stop();
 			StartCoroutine(GoToChasingOnStart());
 			break;
 		case EnemyBehaviours.Sleeping:
 			Catch = true;
-			SleepyView.SetActive(value: true);
-			PatrolView.SetActive(value: false);
+			SleepyView.SetActive(true);
+			PatrolView.SetActive(false);
 			_isSleeping = true;
 			GoToSleeping();
 			break;
 		default:
 			break;
 		}
-		_startPos = base.transform.localPosition;
+		_startPos = transform.localPosition;
 		if (_detectionView == null)
 		{
 			_detectionView = StartCoroutine(DetectionView());
@@ -204,7 +204,7 @@ public class EnemyAI : MonoBehaviour
 	{
 		_enemyAgent.CancelMove(true);
 		Start();
-		base.transform.localPosition = StartGridPoint;
+		transform.localPosition = StartGridPoint;
 	}
 
 	private void OnEnable()
@@ -218,7 +218,7 @@ public class EnemyAI : MonoBehaviour
 		_enemyAgent.OnEnemyStopMoving -= MoveIsFinish;
 		if (Player != null)
 		{
-			((Component)Player).GetComponent<Agent>().OnPlatform -= PlayIsOnPlatform;
+			Player.GetComponent<Agent>().OnPlatform -= PlayerIsOnPlatform;
 		}
 	}
 
@@ -232,24 +232,24 @@ public class EnemyAI : MonoBehaviour
 		yield return new WaitUntil(() => GameController.INSTANCE != null);
 		yield return new WaitUntil(() => GameController.INSTANCE.Player != null);
 		Player = GameController.INSTANCE.Player.transform;
-		((Component)Player).GetComponent<Agent>().OnPlatform += PlayIsOnPlatform;
+		Player.GetComponent<Agent>().OnPlatform += PlayerIsOnPlatform;
 		while (true)
 		{
 			if (GameController.INSTANCE.Playing && _behaviours != EnemyBehaviours.CatchPlayer)
 			{
-				Collider[] colliders = Physics.OverlapSphere(((Component)this).transform.position, ViewRange, (int)PlayerLayerMask);
+				Collider[] colliders = Physics.OverlapSphere(transform.position, ViewRange, PlayerLayerMask);
 				if (colliders.Length <= 0)
 				{
 					_seePlayer = false;
 				}
 				for (int i = 0; i < colliders.Length; i++)
 				{
-					if (!((Component)colliders[i]).CompareTag("Player"))
+					if (!colliders[i].CompareTag("Player"))
 					{
 						continue;
 					}
-					Vector3 eyePos = ((Component)this).transform.position + Vector3.up * 1.5f;
-					Vector3 targetPos = ((Component)colliders[i]).transform.position + Vector3.up * 1.5f;
+					Vector3 eyePos = transform.position + Vector3.up * _enemyHeight;
+					Vector3 targetPos = colliders[i].transform.position + Vector3.up * 1.5f;
 					Vector3 direction = (targetPos - eyePos).normalized;
 					float angle = Vector3.Angle(direction, ViewParent.forward);
 					float distance = Vector3.Distance(targetPos, eyePos);
@@ -262,7 +262,7 @@ public class EnemyAI : MonoBehaviour
 							if (Sleeping.isPlaying)
 							{
 								Sleeping.Stop();
-								((Component)Sleeping).gameObject.SetActive(value: false);
+								Sleeping.gameObject.SetActive(false);
 							}
 							if (_isSleeping)
 							{
@@ -315,7 +315,7 @@ public class EnemyAI : MonoBehaviour
 					}
 					if (angle < ViewAngle / 2f && _behaviours != EnemyBehaviours.Sleeping)
 					{
-						float heightDiff = ((Component)colliders[i]).transform.localPosition.y - ((Component)this).transform.localPosition.y;
+						float heightDiff = colliders[i].transform.localPosition.y - transform.localPosition.y;
 						if (!Physics.Raycast(eyePos, direction, distance, RaycastMask) && heightDiff >= -0.5f && heightDiff <= 0.5f)
 						{
 							_seePlayer = true;
@@ -325,7 +325,7 @@ public class EnemyAI : MonoBehaviour
 								if (Sleeping.isPlaying)
 								{
 									Sleeping.Stop();
-									((Component)Sleeping).gameObject.SetActive(value: false);
+									Sleeping.gameObject.SetActive(false);
 								}
 								if (_isSleeping)
 								{
@@ -519,7 +519,7 @@ public class EnemyAI : MonoBehaviour
 	{
 		if (!Sleeping.isPlaying && _isSleeping)
 		{
-			((Component)Sleeping).gameObject.SetActive(value: true);
+			Sleeping.gameObject.SetActive(true);
 			Sleeping.Play();
 			_isSleeping = false;
 		}
@@ -535,9 +535,9 @@ public class EnemyAI : MonoBehaviour
 
 	private void DoChasing()
 	{
-		if (!(Player == null))
+		if (Player != null)
 		{
-			float magnitude = (Player.position - base.transform.position).magnitude;
+			float magnitude = (Player.position - transform.position).magnitude;
 			if (magnitude > 0.8f && _behaviours != EnemyBehaviours.CatchPlayer)
 			{
 				_chasingTime += Time.deltaTime;
@@ -552,7 +552,7 @@ public class EnemyAI : MonoBehaviour
 			}
 			else
 			{
-				Debug.Log((object)("Catch enemy pos: " + base.transform.localPosition));
+				Debug.Log("Catch enemy pos: " + transform.localPosition);
 				CatchPlayer();
 			}
 		}
@@ -561,16 +561,16 @@ public class EnemyAI : MonoBehaviour
 	private void CatchPlayer()
 	{
 		_enemyAgent.CancelMove(false);
-		if (((Component)Player).GetComponent<PlayerAgent>().ActionState != Agent.AgentActionState.Dead)
+		if (Player.GetComponent<PlayerAgent>().ActionState != Agent.AgentActionState.Dead)
 		{
 			if (OnEnemyCatchPlayer != null)
 			{
-				OnEnemyCatchPlayer(base.transform.localPosition);
+				OnEnemyCatchPlayer(transform.localPosition);
 			}
-			Vector3 offset = Player.localPosition - base.transform.localPosition;
+			Vector3 offset = Player.localPosition - transform.localPosition;
 			if (offset.magnitude <= 0.5f)
 			{
-				base.transform.localPosition += offset * -0.6f;
+				transform.localPosition += offset * -0.6f;
 			}
 			_enemyAgent.PlayCatch(Player.localPosition);
 			_behaviours = EnemyBehaviours.CatchPlayer;
@@ -579,15 +579,15 @@ public class EnemyAI : MonoBehaviour
 
 	private IEnumerator LerpEnemyPos(Vector3 direction)
 	{
-		while ((Player.localPosition - ((Component)this).transform.localPosition).magnitude != 0.8f)
+		while ((Player.localPosition - transform.localPosition).magnitude != 0.8f)
 		{
-			Debug.Log((object)(Player.localPosition - ((Component)this).transform.localPosition).magnitude);
-			((Component)this).transform.localPosition = Vector3.MoveTowards(((Component)this).transform.localPosition, ((Component)this).transform.localPosition + direction * -0.6f, 0.1f * Time.deltaTime);
+			Debug.Log((Player.localPosition - transform.localPosition).magnitude);
+			transform.localPosition = Vector3.MoveTowards(transform.localPosition, transform.localPosition + direction * -0.6f, 0.1f * Time.deltaTime);
 			yield return null;
 		}
 	}
 
-	private void PlayIsOnPlatform(ActionableBehavior.ID id)
+	private void PlayerIsOnPlatform(ActionableBehavior.ID id)
 	{
 		if (Behaviours == EnemyBehaviours.Chasing)
 		{
@@ -631,7 +631,7 @@ public class EnemyAI : MonoBehaviour
 		_behaviours = EnemyBehaviours.Sleeping;
 		if (!Sleeping.isPlaying)
 		{
-			((Component)Sleeping).gameObject.SetActive(value: true);
+			Sleeping.gameObject.SetActive(true);
 			Sleeping.Play();
 			_isSleeping = false;
 		}
@@ -642,7 +642,7 @@ public class EnemyAI : MonoBehaviour
 		if (Sleeping.isPlaying)
 		{
 			Sleeping.Stop();
-			((Component)Sleeping).gameObject.SetActive(value: false);
+			Sleeping.gameObject.SetActive(false);
 		}
 		_behaviours = EnemyBehaviours.Patrol;
 		_enemyAgent.SetPatrolSpeed();
@@ -660,7 +660,7 @@ public class EnemyAI : MonoBehaviour
 
 	private void GoToChasing()
 	{
-		((Component)DroneAgent.INSTANCE).GetComponent<DroneSoundEffect>().PlayAlarm();
+		DroneAgent.INSTANCE.GetComponent<DroneSoundEffect>().PlayAlarm();
 		if (_resetRotation != null)
 		{
 			StopCoroutine(_resetRotation);
@@ -671,7 +671,7 @@ public class EnemyAI : MonoBehaviour
 			if (Sleeping.isPlaying)
 			{
 				Sleeping.Stop();
-				((Component)Sleeping).gameObject.SetActive(value: false);
+				Sleeping.gameObject.SetActive(false);
 			}
 			_behaviours = EnemyBehaviours.Chasing;
 			_enemyAgent.SetNormalSpeed();
@@ -706,8 +706,8 @@ public class EnemyAI : MonoBehaviour
 	private IEnumerator GoToChasingAnimDelay()
 	{
 		Catch = false;
-		SleepyView.SetActive(value: false);
-		PatrolView.SetActive(value: true);
+		SleepyView.SetActive(false);
+		PatrolView.SetActive(true);
 		yield return new WaitUntil(() => _enemyAgent.GetCurrentAnimLength() != 0f);
 		yield return new WaitForSeconds(_enemyAgent.GetCurrentAnimLength());
 		GoToChasing();
