@@ -60,7 +60,7 @@ public class CircleRotation : MonoBehaviour {
 
             if (ParameterName=="_HairColor")
             {
-                _targetRotation = new Vector3(0f, 0f, ((Mathf.FloorToInt(DataManager.INSTANCE.GetHairColorID() * _colorAngle))));
+                _targetRotation = new Vector3(0f, 0f, Mathf.FloorToInt(DataManager.INSTANCE.GetHairColorID() * _colorAngle));
                 _selectedMaterial.SetColor(ParameterName, ColorsList[DataManager.INSTANCE.GetHairColorID()]);
                 _selectedMaterialMenu.SetColor(ParameterName, ColorsList[DataManager.INSTANCE.GetHairColorID()]);
 
@@ -68,7 +68,7 @@ public class CircleRotation : MonoBehaviour {
             }
             else if (ParameterName == "_SkinColor")
             {
-                _targetRotation = new Vector3(0f, 0f, (Mathf.FloorToInt(DataManager.INSTANCE.GetSkinColorID() * _colorAngle)));
+                _targetRotation = new Vector3(0f, 0f, Mathf.FloorToInt(DataManager.INSTANCE.GetSkinColorID() * _colorAngle));
                 _selectedMaterial.SetColor(ParameterName, ColorsList[DataManager.INSTANCE.GetSkinColorID()]);
                 _selectedMaterialMenu.SetColor(ParameterName, ColorsList[DataManager.INSTANCE.GetSkinColorID()]);
 
@@ -82,7 +82,7 @@ public class CircleRotation : MonoBehaviour {
 
             if (ParameterName == "_HairColor")
             {
-                _targetRotation = new Vector3(0f, 0f, ((Mathf.FloorToInt(DataManager.INSTANCE.GetGirlHairColorID() * _colorAngle))));
+                _targetRotation = new Vector3(0f, 0f, Mathf.FloorToInt(DataManager.INSTANCE.GetGirlHairColorID() * _colorAngle));
                 _selectedMaterial.SetColor(ParameterName, ColorsList[DataManager.INSTANCE.GetGirlHairColorID()]);
 
                 PlayerFemaleMatMenu.SetColor(ParameterName, ColorsList[DataManager.INSTANCE.GetGirlHairColorID()]);
@@ -90,7 +90,7 @@ public class CircleRotation : MonoBehaviour {
             }
             else if (ParameterName == "_SkinColor")
             {
-                _targetRotation = new Vector3(0f, 0f, (Mathf.FloorToInt(DataManager.INSTANCE.GetGirlSkinColorID() * _colorAngle)));
+                _targetRotation = new Vector3(0f, 0f, Mathf.FloorToInt(DataManager.INSTANCE.GetGirlSkinColorID() * _colorAngle));
                 _selectedMaterial.SetColor(ParameterName, ColorsList[DataManager.INSTANCE.GetGirlSkinColorID()]);
 
                 PlayerFemaleMatMenu.SetColor(ParameterName, ColorsList[DataManager.INSTANCE.GetGirlSkinColorID()]);
@@ -209,7 +209,7 @@ public class CircleRotation : MonoBehaviour {
     {
         if (ParameterName == "_HairColor")
         {
-            if (DataManager.INSTANCE.GetPlayerSex() == (PlayerDataSerializable.PlayerSex.Male))
+            if (DataManager.INSTANCE.GetPlayerSex() == PlayerDataSerializable.PlayerSex.Male)
                 DataManager.INSTANCE.SetHairColor(ColorsList[_currentColorID], _currentColorID);
             else
                 DataManager.INSTANCE.SetHairGirlColor(ColorsList[_currentColorID], _currentColorID);
@@ -219,7 +219,7 @@ public class CircleRotation : MonoBehaviour {
         }
         else if (ParameterName == "_SkinColor")
         {
-            if (DataManager.INSTANCE.GetPlayerSex() == (PlayerDataSerializable.PlayerSex.Male))
+            if (DataManager.INSTANCE.GetPlayerSex() == PlayerDataSerializable.PlayerSex.Male)
                 DataManager.INSTANCE.SetSkinColor(ColorsList[_currentColorID], _currentColorID);
             else
                 DataManager.INSTANCE.SetSkinGirlColor(ColorsList[_currentColorID], _currentColorID);

@@ -360,7 +360,7 @@ public class DataManager : MonoBehaviour
     /// </summary>
     public void UnlockNextLevel(string currentSceneName)
     {
-        PlayerDataSerializable.WorldsName world =  PlayerDataSerializable.WorldsName.Orion;;
+        PlayerDataSerializable.WorldsName world = PlayerDataSerializable.WorldsName.Orion;
         
         if (currentSceneName.Contains("Orion"))
         {

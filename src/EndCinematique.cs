@@ -48,9 +48,9 @@ public class EndCinematique : MonoBehaviour
 
     private void Awake()
     {
-        if (EndCinematique.INSTANCE == null)
+        if (INSTANCE == null)
         {
-            EndCinematique.INSTANCE = this;
+            INSTANCE = this;
         }
         else
         {
@@ -161,7 +161,7 @@ public class EndCinematique : MonoBehaviour
         _player = GameController.INSTANCE.Player.transform;
 
         // Max float keeps the player's idle action from ever triggering during the scene.
-        _player.GetComponent<PlayerAnimationController>().TimeBeforeActionIdle = System.Single.MaxValue;
+        _player.GetComponent<PlayerAnimationController>().TimeBeforeActionIdle = float.MaxValue;
 
         CameraV1.LookAt = _player;
         CameraV1.Follow = _player;

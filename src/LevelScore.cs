@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class LevelScore : MonoBehaviour {
 
-    public  LevelScore.ScorePoints Points;
+    public ScorePoints Points;
     
     public int[] ScorePerLevel = new int[10];
     

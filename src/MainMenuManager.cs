@@ -144,7 +144,7 @@ public class MainMenuManager : MonoBehaviour
 
         for (int i = 0; i < Splash.BlackBars.childCount; i++)
         {
-            Splash.BlackBars.GetChild(i).GetComponent<Image>().CrossFadeAlpha(0, (0), false);
+            Splash.BlackBars.GetChild(i).GetComponent<Image>().CrossFadeAlpha(0, 0, false);
         }
 
         if (GameController.FinishWorld)
@@ -340,7 +340,7 @@ public class MainMenuManager : MonoBehaviour
 
     public void SetAlphaToZero(Image image)
     {
-        image.CrossFadeAlpha(0, (.4f), false);
+        image.CrossFadeAlpha(0, .4f, false);
 
     }
 
@@ -357,16 +357,16 @@ public class MainMenuManager : MonoBehaviour
 
     IEnumerator FrameFadeFromMainMenu(Image frame)
     {
-        frame.CrossFadeAlpha(0, (0f), false);
+        frame.CrossFadeAlpha(0, 0f, false);
         yield return new WaitForSeconds(0.2f);
-        frame.CrossFadeAlpha(1, (2f), false);
+        frame.CrossFadeAlpha(1, 2f, false);
     }
 
     IEnumerator FrameFade(Image frame)
     {
-        frame.CrossFadeAlpha(0, (0.2f), false);
+        frame.CrossFadeAlpha(0, 0.2f, false);
         yield return new WaitForSeconds(0.6f);
-        frame.CrossFadeAlpha(1, (0.8f), false);
+        frame.CrossFadeAlpha(1, 0.8f, false);
     }
 
     IEnumerator SplashFade(bool firstStart)
@@ -395,7 +395,7 @@ public class MainMenuManager : MonoBehaviour
     {
         for (int i = 0; i < Splash.BlackBars.childCount; i++)
         {
-            Splash.BlackBars.GetChild(i).GetComponent<Image>().CrossFadeAlpha(1, (1), false);
+            Splash.BlackBars.GetChild(i).GetComponent<Image>().CrossFadeAlpha(1, 1, false);
         }
 
         float volume = Splash.ShortTheme.volume;

@@ -200,7 +200,7 @@ public class NavManager : MonoBehaviour
     public Vector3 GetWalkableNeighbour(Vector3 position, bool wordlPos = false)
     {
         Vector3 tempPos = new Vector3(position.x, position.y - 0.5f, position.z);
-        List<Vector3> checkPositions = global::LevelManager.INSTANCE.LevelDictionary.Keys.Where(obj => obj.x == position.x && obj.z == position.z && Mathf.Abs(obj.y - position.y) < 0.5).ToList();
+        List<Vector3> checkPositions = LevelManager.INSTANCE.LevelDictionary.Keys.Where(obj => obj.x == position.x && obj.z == position.z && Mathf.Abs(obj.y - position.y) < 0.5).ToList();
 
         if (!LevelManager.LevelDictionary.ContainsKey(position) && LevelManager.LevelDictionary.ContainsKey(tempPos))
         {

@@ -140,7 +140,7 @@ public class PlayerAgent : Agent
     {
         if (!_samePosition)
             if (OnPlayerStopMoving != null)
-                OnPlayerStopMoving?.Invoke(_samePosition);
+                OnPlayerStopMoving.Invoke(_samePosition);
     }
     #endregion
 

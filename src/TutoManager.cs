@@ -9,7 +9,7 @@ public class TutoManager : MonoBehaviour
     public Image HandImage;
     public TextMeshProUGUI IndicationText;
 
-    [HeaderAttribute("Hand")]
+    [Header("Hand")]
     public float Amplitude = 80f;
     public float Frequency = 1f;
 
@@ -54,7 +54,7 @@ public class TutoManager : MonoBehaviour
             HandImage.rectTransform.anchoredPosition = new Vector2(-250f, 688f);
             HandImage.rectTransform.localEulerAngles = new Vector3(180f, 0f, 90f);
             IndicationText.rectTransform.anchoredPosition3D = new Vector3(354f, 164f, -185f);
-            IndicationText.GetComponent<TextMeshProUGUI>().text = "Swipe om naar deze kant te kijken";
+            IndicationText.text = "Swipe om naar deze kant te kijken";
         }
     }
 

@@ -147,11 +147,7 @@ public class VictoryScreen : MonoBehaviour
                 
                 //AddScore to LeaderBoard
                 JalmetiaExample.INSTANCE.AddScore(scoreToAdd);
-                yield return new WaitUntil(() =>
-                {
-                    bool b = true;
-                    return JalmetiaExample.INSTANCE.ScoreSaved || JalmetiaExample.INSTANCE.ScoreError == b;
-                });
+                yield return new WaitUntil(() => JalmetiaExample.INSTANCE.ScoreSaved || JalmetiaExample.INSTANCE.ScoreError);
             }
             else
             {
