@@ -1273,7 +1273,7 @@ public abstract class Agent : MonoBehaviour
         {
             _actionables = NavManager.INSTANCE.LevelManager.ActionableBehaviorDictionary[id];
 
-            if ((int)id < 67108864 && !Helper.SplitIDs(id).Contains((long)ActionableBehavior.ID.ID_EndLevel))
+            if ((int)id < (int)ActionableBehavior.ID.ID_Info00 && !Helper.SplitIDs(id).Contains((long)ActionableBehavior.ID.ID_EndLevel))
             {
                 TriggerActionableWithID(ActionableBehavior.ActionableType.Lever, id, force);
             }

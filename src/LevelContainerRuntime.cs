@@ -132,7 +132,7 @@ public class LevelContainerRuntime
                         }
                         else
                         {
-                            trigger.IdMask = (ActionableBehavior.ID)Enum.Parse(typeof(ActionableBehavior.ID), vList[2].Attributes[0].Value);
+                            trigger.IdMask = (ActionableBehavior.ID)Enum.Parse(typeof(ActionableBehavior.ID), vList[SpecialPropertyIndex].Attributes[0].Value);
                         }
                         trigger.NeighbourPosList = new List<Vector3>();
                         trigger.Enabled = enabled;
