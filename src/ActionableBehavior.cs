@@ -412,22 +412,22 @@ public class ActionableBehavior : MonoBehaviour
 
         // A ridden move starts after 0.1 s, an empty one after 1 s.
         yield return new WaitForSeconds((agent != null) ? 0.1f : 1);
-        float anim = 0;
-        while (anim <= 1)
+        float progress = 0;
+        while (progress <= 1)
         {
             // MovementCurve shapes progress along the path, and HeightCurve adds a vertical offset
             // centred on 0.5, so a curve value of 0.8 raises the platform by 0.3 units.
-            var anim_position = Vector3.LerpUnclamped(posStart, posEnd, MovementCurve.Evaluate(anim));
+            var anim_position = Vector3.LerpUnclamped(posStart, posEnd, MovementCurve.Evaluate(progress));
             anim_position = new Vector3(
                 anim_position.x,
-                anim_position.y + (HeightCurve.Evaluate(anim) - 0.5f) * 1f,
+                anim_position.y + (HeightCurve.Evaluate(progress) - 0.5f) * 1f,
                 anim_position.z
             );
             target.localPosition = anim_position;
 
             // Progress grows by half the frame time, so a full move takes about 2 s; at 60 fps
             // that is about 0.0083 per frame, roughly 120 frames.
-            anim += Time.deltaTime * 0.5f;
+            progress += Time.deltaTime * 0.5f;
             yield return new WaitForEndOfFrame();
         }
         // Snaps to the exact end point, since the loop stops at its last progress value not above

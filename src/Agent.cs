@@ -1089,14 +1089,14 @@ public abstract class Agent : MonoBehaviour
         {
             print("[Tile] Can boooost !  WOOOOSHHH");
 
-            ParticleSystem.EmissionModule emWalk = new ParticleSystem.EmissionModule();
+            ParticleSystem.EmissionModule emBoost = new ParticleSystem.EmissionModule();
 
             if (Parameters.Particles.BoostParticle != null)
             {
-                emWalk = Parameters.Particles.BoostParticle.emission;
-                if (!emWalk.enabled)
+                emBoost = Parameters.Particles.BoostParticle.emission;
+                if (!emBoost.enabled)
                 {
-                    emWalk.enabled = true;
+                    emBoost.enabled = true;
                 }
             }
 
@@ -1130,7 +1130,7 @@ public abstract class Agent : MonoBehaviour
             {
                 if (Parameters.Particles.BoostParticle != null)
                 {
-                    emWalk.enabled = false;
+                    emBoost.enabled = false;
                 }
 
                 if (_soundEffect.AudioSource.isPlaying)

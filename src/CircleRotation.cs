@@ -124,17 +124,17 @@ public class CircleRotation : MonoBehaviour {
         }
 
         _mousePos = Input.mousePosition;
-        Vector2 _v2 = (_mousePos - (Vector2)Cam.WorldToScreenPoint(_rectTransform.position)).normalized;
+        Vector2 _mouseDirection = (_mousePos - (Vector2)Cam.WorldToScreenPoint(_rectTransform.position)).normalized;
 
-        _angleStart = Vector2.SignedAngle(_rectTransform.right, _v2);
+        _angleStart = Vector2.SignedAngle(_rectTransform.right, _mouseDirection);
     }
 
     public void KnobDrag() {
         _drag = true;
         _mousePos = Input.mousePosition;
-        Vector2 _v2 = (_mousePos - (Vector2)Cam.WorldToScreenPoint(_rectTransform.position)).normalized;
+        Vector2 _mouseDirection = (_mousePos - (Vector2)Cam.WorldToScreenPoint(_rectTransform.position)).normalized;
 
-        float _angle = Vector2.SignedAngle(Vector2.right, _v2);
+        float _angle = Vector2.SignedAngle(Vector2.right, _mouseDirection);
 
         _rectTransform.localEulerAngles = new Vector3(0f, 0f, _angle - _angleStart);
     }

@@ -100,9 +100,9 @@ public class LevelManager : MonoBehaviour {
 
         //Extract Masks from IDMAsk 
         ActionableBehavior.ID[] ids = (ActionableBehavior.ID[])Enum.GetValues(typeof(ActionableBehavior.ID));
-        int lastEleIndex = ids.Length;
+        int idCount = ids.Length;
 
-        int id = (int)ids[lastEleIndex - 2] - 1;
+        int id = (int)ids[idCount - 2] - 1;
 
         //Nullterm ist nicht gefragt
         id = id << 1;
@@ -147,19 +147,19 @@ public class LevelManager : MonoBehaviour {
         List<ActionableBehavior> actionableBehaviors =
             ActionableBehaviorDictionary[id].Where(obj => obj.Type == type).ToList();
 
-        foreach (var mwABehavior in actionableBehaviors)
+        foreach (var actionable in actionableBehaviors)
         {
             //Check if any other Actionable with different DesiredStates needs to be further activated
-            bool tryToActivate = mwABehavior.TryToActivate();
+            bool tryToActivate = actionable.TryToActivate();
             if (tryToActivate) {
                 GameController.INSTANCE.RefreshHelpSteps(id, tryToActivate);
             }
             
             
             Helper.Print(tryToActivate.ToString(), DebugTag.ACTIONABLE);
-            Helper.Print(mwABehavior.ChildGridpoints.Count.ToString(), DebugTag.ACTIONABLE);
+            Helper.Print(actionable.ChildGridpoints.Count.ToString(), DebugTag.ACTIONABLE);
 
-            foreach (var pos in mwABehavior.ChildGridpoints)
+            foreach (var pos in actionable.ChildGridpoints)
             {
                 LevelDictionary[pos].Enabled = tryToActivate;
             }

@@ -47,13 +47,13 @@ public class LevelSelection : MonoBehaviour
 		}
 		else if (Unlock && !_clickOnce)
 		{
-            string numbers = LevelToLoad;
-            numbers = numbers.Remove(0, 3);
-            numbers = Helper.Reverse(numbers);
-            numbers = numbers.Remove(0, 3);
-            numbers = Helper.Reverse(numbers);
+            string worldName = LevelToLoad;
+            worldName = worldName.Remove(0, 3);
+            worldName = Helper.Reverse(worldName);
+            worldName = worldName.Remove(0, 3);
+            worldName = Helper.Reverse(worldName);
             if (FirebaseEvents.Instance != null)
-                FirebaseEvents.Instance.GoToMenu("/spelen/wereld/" + numbers.ToLower() + "/" + Helper.GetNumbers(LevelToLoad).Remove(0, 2));
+                FirebaseEvents.Instance.GoToMenu("/spelen/wereld/" + worldName.ToLower() + "/" + Helper.GetNumbers(LevelToLoad).Remove(0, 2));
             if (LevelToLoad == "01_Orion_01" && !PlayerPrefs.HasKey("OrionStarted"))
             {
                 PlayerPrefs.SetInt("OrionStarted", 1);

@@ -81,26 +81,26 @@ public class LevelSelectionManager : MonoBehaviour {
 				Selections[i].GetComponent<LevelSelection>().Unlock = true;
 				int worldIndex = 0;
 				//SET WORLD AND NUMBER FOR RECUP SCORE ON DATAMANAGER
-				string worldNumber = string.Empty;
+				string levelName = string.Empty;
 				switch (WorldSelected)
 				{
 					case PlayerDataSerializable.WorldsName.Orion:
-						worldNumber += "01_Orion_0";
+						levelName += "01_Orion_0";
 						break;
 					case PlayerDataSerializable.WorldsName.Kalambi:
-						worldNumber += "02_Kalambi_0";
+						levelName += "02_Kalambi_0";
 						worldIndex = 1;
 						break;
 					case PlayerDataSerializable.WorldsName.Tisti:
-						worldNumber += "03_Tisti_0";
+						levelName += "03_Tisti_0";
 						worldIndex = 2;
 						break;
 				}
 				worldIndex = (MAX_LEVELS * worldIndex) + i;
-				worldNumber += (i + 1).ToString();
+				levelName += (i + 1).ToString();
 				float max = maxScores[worldIndex];
-				float temp = Mathf.Min(100, ((DataManager.INSTANCE.GetLevelScore(worldNumber) / max) * 100));
-				Selections[i].GetComponent<LevelSelection>().SetText(temp.ToString("F0"));
+				float scorePercent = Mathf.Min(100, ((DataManager.INSTANCE.GetLevelScore(levelName) / max) * 100));
+				Selections[i].GetComponent<LevelSelection>().SetText(scorePercent.ToString("F0"));
 				Selections[i].material = UnlockMat;
 			}
 			if (levelUnlocked < MAX_LEVELS)

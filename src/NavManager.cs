@@ -199,12 +199,12 @@ public class NavManager : MonoBehaviour
     /// <returns>Position of the gridpoint (either LP or WP depending on the bool)</returns>
     public Vector3 GetWalkableNeighbour(Vector3 position, bool wordlPos = false)
     {
-        Vector3 tempPos = new Vector3(position.x, position.y - 0.5f, position.z);
+        Vector3 positionBelow = new Vector3(position.x, position.y - 0.5f, position.z);
         List<Vector3> checkPositions = LevelManager.INSTANCE.LevelDictionary.Keys.Where(obj => obj.x == position.x && obj.z == position.z && Mathf.Abs(obj.y - position.y) < 0.5).ToList();
 
-        if (!LevelManager.LevelDictionary.ContainsKey(position) && LevelManager.LevelDictionary.ContainsKey(tempPos))
+        if (!LevelManager.LevelDictionary.ContainsKey(position) && LevelManager.LevelDictionary.ContainsKey(positionBelow))
         {
-            position = tempPos;
+            position = positionBelow;
         }
         else if (checkPositions.Count == 1 && LevelManager.LevelDictionary.ContainsKey(checkPositions[0]))
         {

@@ -152,10 +152,10 @@ public class PlayerAgent : Agent
             _samePosition = false;
             Stack<GridPoint> navStack = new Stack<GridPoint>();
             bool first = true;
-            foreach (var test in _navigationStack.Reverse())
+            foreach (var gridPoint in _navigationStack.Reverse())
             {
                 if (!first)
-                    navStack.Push(test);
+                    navStack.Push(gridPoint);
                 else
                     first = false;
             }

@@ -85,13 +85,13 @@ public class PlayerAnimationController : AnimationManager
     }
     private IEnumerator DoActionIdle()
     {
-        float time = _animator.GetFloat("WalkBlend");
+        float walkBlend = _animator.GetFloat("WalkBlend");
         if (_playerAgent.GetComponent<PlayerInput>())
             _playerAgent.GetComponent<PlayerInput>().SetCameraMode(PlayerInput.CameraMode.TurnAround);
-        while (time > -1.0f)
+        while (walkBlend > -1.0f)
         {
-            time -= Time.deltaTime;
-            _animator.SetFloat("WalkBlend", time);
+            walkBlend -= Time.deltaTime;
+            _animator.SetFloat("WalkBlend", walkBlend);
             yield return null;
         }
         _doActionIdle = null;

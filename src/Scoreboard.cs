@@ -106,13 +106,13 @@ public class Scoreboard : MonoBehaviour
 
     public void SetTextLigne()
     {
-        GameObject gameObject = new GameObject("Separator");
-        gameObject.AddComponent<Text>();
-        gameObject.transform.parent = ScrollContent;
-        gameObject.transform.localPosition = new Vector3(gameObject.transform.localPosition.x, gameObject.transform.localPosition.y, 0);
-        gameObject.transform.localScale = Vector3.one;
+        GameObject separator = new GameObject("Separator");
+        separator.AddComponent<Text>();
+        separator.transform.parent = ScrollContent;
+        separator.transform.localPosition = new Vector3(separator.transform.localPosition.x, separator.transform.localPosition.y, 0);
+        separator.transform.localScale = Vector3.one;
 
-        GameObject _spawnObject = Instantiate(LigneSeparatorPrefab, Vector3.zero, Quaternion.identity, gameObject.transform);
+        GameObject _spawnObject = Instantiate(LigneSeparatorPrefab, Vector3.zero, Quaternion.identity, separator.transform);
 
         _spawnObject.transform.localScale = new Vector3(2f, 2f, 2f);
         _spawnObject.transform.localPosition = Vector3.zero;

@@ -154,19 +154,19 @@ public class TextAnimator : MonoBehaviour
         if(!_canClick && (_dialogueManager == null || !_dialogueManager.CanBePass))
             return;
 
-        char[] specialChar = { '\\' };
-        string[] lastSentence = strToDisplay.Split(specialChar);
+        char[] splitChars = { '\\' };
+        string[] dialogs = strToDisplay.Split(splitChars);
 
-        if(lastSentence[lastSentence.Length - 1] != string.Empty)
+        if(dialogs[dialogs.Length - 1] != string.Empty)
         {
-            if(lastSentence[lastSentence.Length - 1].ToCharArray()[0] == '^')
-                lastSentence[lastSentence.Length - 1] = lastSentence[lastSentence.Length - 1].Remove(0, 1);
+            if(dialogs[dialogs.Length - 1].ToCharArray()[0] == '^')
+                dialogs[dialogs.Length - 1] = dialogs[dialogs.Length - 1].Remove(0, 1);
 
-            _lastSentence = lastSentence[lastSentence.Length - 1];
+            _lastSentence = dialogs[dialogs.Length - 1];
         }
 
 
-        if(lastSentence.Length > 0)
+        if(dialogs.Length > 0)
         {
             if(_TextToAnimate.text == _lastSentence)
             {
@@ -177,11 +177,11 @@ public class TextAnimator : MonoBehaviour
                 return;
             }
 
-            if(lastSentence[0] == string.Empty && lastSentence.Length > 1)
-                lastSentence[0] = lastSentence[1];
+            if(dialogs[0] == string.Empty && dialogs.Length > 1)
+                dialogs[0] = dialogs[1];
 
-            if(lastSentence[0].Length > 0 && lastSentence[0].ToCharArray()[0] == '^')
-                lastSentence[0] = lastSentence[0].Remove(0, 1);
+            if(dialogs[0].Length > 0 && dialogs[0].ToCharArray()[0] == '^')
+                dialogs[0] = dialogs[0].Remove(0, 1);
 
             // On doit passer au text suivant 
 
@@ -195,10 +195,10 @@ public class TextAnimator : MonoBehaviour
                         _textAnimCoroutine = null;
                     }
 
-                    _previousText = lastSentence[0];
+                    _previousText = dialogs[0];
                     _TextToAnimate.text = _previousText;
 
-                    strToDisplay = strToDisplay.Replace(lastSentence[0], string.Empty);
+                    strToDisplay = strToDisplay.Replace(dialogs[0], string.Empty);
 
                     if(strToDisplay.Length > 0)
                         strToDisplay = strToDisplay.Remove(0, 1);
@@ -225,7 +225,7 @@ public class TextAnimator : MonoBehaviour
 
         // On passe au text suivant
         // le dialogue es terminé
-        else if(lastSentence.Length == 1)
+        else if(dialogs.Length == 1)
         {
             if(_TextToAnimate.text.Length >= _previousText.Length)
             {
@@ -245,7 +245,7 @@ public class TextAnimator : MonoBehaviour
                 _previousText = _lastSentence;
                 _TextToAnimate.text = _previousText;
 
-                strToDisplay = strToDisplay.Replace(lastSentence[0], string.Empty);
+                strToDisplay = strToDisplay.Replace(dialogs[0], string.Empty);
                 strToDisplay = strToDisplay.Remove(0, 1);
 
                 _textAnimCoroutine = StartCoroutine(DisplayText(0, 1.2f));
@@ -344,8 +344,8 @@ public class TextAnimator : MonoBehaviour
 
                 if(TextType == TextTypes.Dialog || TextType == TextTypes.DialogEnd)
                 {
-                    char[] specialChar5 = { '\\' };
-                    string[] previousTextArray = strToDisplay.Split(specialChar5);
+                    char[] splitChars = { '\\' };
+                    string[] previousTextArray = strToDisplay.Split(splitChars);
 
                     _previousText = previousTextArray[0];
 

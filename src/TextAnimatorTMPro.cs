@@ -233,7 +233,7 @@ public class TextAnimatorTMPro : MonoBehaviour {
         {
             _canClick = true;
         }
-        var strlength = 0;
+        var index = 0;
         var strMaxLength = strToDisplay.Length;
         var targetText = string.Empty;
 		_TextToAnimate.text = targetText;
@@ -250,10 +250,10 @@ public class TextAnimatorTMPro : MonoBehaviour {
 
 		strMaxLength = strToDisplay.Length;
 
-        while (strlength < strMaxLength)
+        while (index < strMaxLength)
         {
 			string specialCharToDo = string.Empty;
-    	    var charToAdd = strToDisplay.Substring(strlength, 1);
+    	    var charToAdd = strToDisplay.Substring(index, 1);
 
 			if(DoAllSpecialCharacters)
 			{
@@ -290,7 +290,7 @@ public class TextAnimatorTMPro : MonoBehaviour {
 					strToDisplay = strToDisplay.Remove(0, 1);
 					strToDisplay = strToDisplay.Insert(0, "^");
 					strMaxLength = strToDisplay.Length;
-					strlength = 0;
+					index = 0;
 				}
 				targetText = string.Empty;
 				_TextToAnimate.text = targetText;
@@ -298,20 +298,19 @@ public class TextAnimatorTMPro : MonoBehaviour {
             }
 			else if (charToAdd == "<")
 			{
-				int strlength2= 0;
-				strlength2 = strToDisplay.IndexOf('>', strlength) - strlength + 1;
-				print("Length : " + strlength2);
+				int tagLength = strToDisplay.IndexOf('>', index) - index + 1;
+				print("Length : " + tagLength);
 				print("str : " + strToDisplay);
-				charToAdd = strToDisplay.Substring(strlength, strlength2);
+				charToAdd = strToDisplay.Substring(index, tagLength);
                 targetText = targetText + charToAdd;
-				strlength += strlength2 - 1;
+				index += tagLength - 1;
 			}
 			else
 			{
 				targetText = targetText + charToAdd;
 			}
 			_TextToAnimate.text = targetText;
-			strlength++;
+			index++;
 			yield return new WaitForSecondsRealtime(DelayBetweenLetters);
 
         }

@@ -271,13 +271,13 @@ public class WorldSelectBehavior : MonoBehaviour
 
         yield return new WaitForSeconds(0.1f);
 
-        var alpha2 = 0f;
+        var fadeInAlpha = 0f;
 
-        while (alpha2 < 0.99f)
+        while (fadeInAlpha < 0.99f)
         {
-            WorldSelectPrefab.alpha = alpha2;
+            WorldSelectPrefab.alpha = fadeInAlpha;
 
-            alpha2 = Mathf.Lerp(alpha2, 1f, 0.2f);
+            fadeInAlpha = Mathf.Lerp(fadeInAlpha, 1f, 0.2f);
 
             yield return null;
         }
